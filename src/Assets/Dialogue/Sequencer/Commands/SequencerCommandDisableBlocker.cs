@@ -1,0 +1,15 @@
+using UnityEngine;
+using ECDialogueUI = global::ECDialogueUI;
+using PixelCrushers.DialogueSystem;
+
+namespace PixelCrushers.DialogueSystem.SequencerCommands
+{
+    public class SequencerCommandDisableBlocker : SequencerCommand 
+    {
+        public void Start()
+        {
+            ECDialogueUI.instance.DisableBlocker();
+            Stop();
+        }
+    }
+}

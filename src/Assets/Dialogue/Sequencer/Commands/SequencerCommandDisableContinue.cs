@@ -1,0 +1,15 @@
+using UnityEngine;
+using ECDialogueUI = global::ECDialogueUI;
+using PixelCrushers.DialogueSystem;
+
+namespace PixelCrushers.DialogueSystem.SequencerCommands
+{
+    public class SequencerCommandDisableContinue : SequencerCommand 
+    {
+        public void Start()
+        {
+            ECDialogueUI.instance.DisableContinue();
+            Stop();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ScreenFader : MonoBehaviour {
+
+	void Start () 
+	{
+	}
+
+	void Update () 
+	{
+	}
+}

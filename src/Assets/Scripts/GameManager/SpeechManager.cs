@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class SpeechManager : MonoBehaviour {
+	public static SpeechManager instance;
+
+	public GameObject container;
+
+	public GameObject bubbles;
+
+	bool usespeech;
+	
+
+	void Awake()
+	{
+		instance = this;
+
+		usespeech = PlayerPrefs.GetInt("useSpeech") == 1 ? true : false;
+	}
+
+
+	public void PopSpeech(Transform source, string text, float duration)
+	{
+		if(!usespeech)
+			return;
+		
+		GameObject temp = NGUITools.AddChild(container, bubbles);
+		temp.GetComponent<SpeechText>().ShowSpeech(source, text, duration);
+	}
+}

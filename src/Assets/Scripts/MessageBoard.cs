@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class MessageBoard : MonoBehaviour {
+
+
+	public GameObject[] notifications;
+	public UILabel label;
+	string info;
+	
+	private string URL = "http://board.example/raw";
+ 
+	public WWW myWWW;
+	private TextAsset text;
+	[TextArea]
+	[HideInInspector]
+	public string changelog;
+
+	void Start(){
+		myWWW = new WWW(URL);
+		StartCoroutine(Check());
+	}
+
+	System.Collections.IEnumerator Check(){
+		while(!myWWW.isDone){
+			yield return null;
+		}
+		
+		info = myWWW.text;
+		
+		try{
+			label.text = info;
+		}catch{
+			label.text = "can't access server";
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+class AnvilAnimatorListener : MonoBehaviour {
+	
+	public void Punch()
+	{
+		transform.parent.GetComponent<Anvil>().Punch();
+	}
+
+}

@@ -1,0 +1,181 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using EZ_Pooling;
+
+public class EnemyAI_LandMine : EnemyAI
+{
+    public Transform caster;
+    public Transform mine;
+    private float distanceToTarget;
+    private GameManager manager;
+    private Transform target;
+    private MonsterSpawner spawner;
+    private EnemyStatus status;
+    private Animator anim;
+    private float step;
+    private float atkTime;
+    private bool canMove;
+    private Transform center;
+    private float pullDistance;
+    private float releaseDistance;
+    private bool pulled;
+    private Vector3 newPosition;
+    private float initialAtkTime;
+    private bool isAttacking;
+    void Start()
+    {
+        initialAtkTime = Random.Range(1, 3);
+        manager = GameManager.instance;
+        spawner = MonsterSpawner.instance;
+        status = transform.GetComponent<EnemyStatus>();
+        anim = transform.GetComponent<Animator>();
+        if (!status.boss)
+        {
+            HpBarManager.instance.CreateMyHpBar(transform);
+        }
+        DestinationReached();
+    }
+    void Update()
+    {
+        //Target chasing
+        if (target == null)
+        {
+            target = ActivePlayer.instance.transform;
+        }
+        if (manager.state == GAME_STATE.HOLD)
+        {
+            anim.SetFloat("speed", 0);
+            return;
+        }
+        if (pulled && center)
+        {
+            distanceToTarget = Vector3.Distance(transform.position, center.position);
+            if (distanceToTarget > releaseDistance)
+            {
+                pulled = false;
+            }
+            if (distanceToTarget > pullDistance)
+            {
+                step = 20 * Time.deltaTime;
+                transform.position = Vector3.MoveTowards(transform.position, new Vector3(center.position.x, transform.position.y, center.position.z), step);
+            }
+        }
+        Walk();
+        //Attack timer
+        atkTime += Time.deltaTime;
+        if (atkTime >= initialAtkTime)
+        {
+            atkTime = 0;
+            StartCoroutine(AttackSequence());
+        }
+    }
+    void Walk()
+    {
+        distanceToTarget = Vector3.Distance(transform.position, newPosition);
+        if (canMove)
+        {
+            if (distanceToTarget > 1)
+            {
+                step = status.moveSpeed * Time.deltaTime;
+                anim.SetFloat("speed", 1);
+                transform.position = Vector3.MoveTowards(transform.position, newPosition, step);
+            }
+            else
+            {
+                DestinationReached();
+            }
+            iTween.LookUpdate(gameObject, newPosition, 1);
+        }
+    }
+    //Delay before starting to walk again
+    void DestinationReached()
+    {
+        canMove = false;
+        anim.SetFloat("speed", 0);
+        Invoke("EnableMove", 1);
+    }
+    void GetNewPosition()
+    {
+        float randomX = Random.Range(spawner.minRandom, spawner.maxRandom);
+        float randomZ = Random.Range(spawner.minRandom, spawner.maxRandom);
+        newPosition = new Vector3(randomX, transform.position.y, randomZ);
+    }
+    void Attack()
+    {
+        Transform projLeft = EZ_PoolManager.Spawn(mine, caster.position, transform.rotation);
+        projLeft.GetComponent<EnemyProjectile>().Shoot(transform, 5 * status.damage);
+        Invoke("EnableMove", 2);
+        
+    }
+    //Attack sequence timing
+    IEnumerator AttackSequence()
+    {
+        initialAtkTime = status.attackDelay * Random.Range(0.8f, 1.1f);
+        if (IsInvoking("EnableMove"))
+        {
+            CancelInvoke("EnableMove");
+        }
+        status.GetReady();
+        DisableMove();
+        yield return new WaitForSeconds(0.3f);
+        isAttacking = true;
+        anim.SetTrigger("attack");
+    }
+    void DisableMove()
+    {
+        canMove = false;
+        anim.SetFloat("speed", 0);
+    }
+    void EnableMove()
+    {
+        GetNewPosition();
+        isAttacking = false;
+        pulled = false;
+        canMove = true;
+    }
+    override public void Pull(Transform source, float distance, float maxDistance)
+    {
+        if (status.antipull)
+        {
+            pulled = false;
+            center = null;
+            return;
+        }
+        if (source == null)
+        {
+            pulled = false;
+            center = null;
+            return;
+        }
+        pulled = true;
+        center = source;
+        pullDistance = distance;
+        releaseDistance = maxDistance;
+    }
+    override public void Hit()
+    {
+        if (IsInvoking("EnableMove"))
+        {
+            CancelInvoke("EnableMove");
+        }
+        DisableMove();
+        Invoke("EnableMove", 1);
+        atkTime -= 0.3f;
+    }
+    override public void Dead()
+    {
+        if (IsInvoking("EnableMove"))
+        {
+            CancelInvoke("EnableMove");
+        }
+        StopAllCoroutines();
+        DisableMove();
+        iTween.Stop(gameObject);
+        enabled = false;
+    }
+    override public void SetTarget(Transform source)
+    {
+
+    }
+}
