@@ -46,7 +46,7 @@ public class EnemyAI_Basic : EnemyAI
 
     void Update()
     {
-        if (manager.state == GAME_STATE.PLAY)
+        if (manager.state == GAME_STATE.PLAYING)
         {
             if (target == null)
             {

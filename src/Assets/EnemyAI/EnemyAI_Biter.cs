@@ -42,7 +42,7 @@ public class EnemyAI_Biter : EnemyAI {
 
     void Update()
     {
-        if (manager.state == GAME_STATE.PLAY)
+        if (manager.state == GAME_STATE.PLAYING)
         {
             if (target == null)
             {

@@ -1546,7 +1546,7 @@ public class BlacksmithMenu : MonoBehaviour
 
 		s_iconA.spriteName = inventoryReference.JewelIcon(e.socket1.option);
 
-		if (e.socket1.option != Options.none)
+		if (e.socket1.option != Options.None)
 		{
 			s_slotA.text = inventoryReference.OptionLabel(e.socket1.option,e.socket1.value);
 		}
@@ -1556,7 +1556,7 @@ public class BlacksmithMenu : MonoBehaviour
 		}
 
 		s_iconB.spriteName = inventoryReference.JewelIcon(e.socket2.option);
-		if (e.socket2.option != Options.none)
+		if (e.socket2.option != Options.None)
 		{
 			s_slotB.text = inventoryReference.OptionLabel (e.socket2.option, e.socket2.value);
 		}

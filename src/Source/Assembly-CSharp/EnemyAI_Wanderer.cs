@@ -144,7 +144,7 @@ public class EnemyAI_Wanderer : EnemyAI
     {
         while (true)
         {
-            if (manager.state == GAME_STATE.RUNNING)
+            if (manager.state == GAME_STATE.PLAYING)
             {
                 if (attackActive && attackObj)
                 {
@@ -161,7 +161,7 @@ public class EnemyAI_Wanderer : EnemyAI
     {
         while (true)
         {
-            if (manager.state == GAME_STATE.RUNNING)
+            if (manager.state == GAME_STATE.PLAYING)
             {
                 Collider[] hitColliders = Physics.OverlapSphere(transform.position, radius,
                     1 << LayerMask.NameToLayer("Enemy"));

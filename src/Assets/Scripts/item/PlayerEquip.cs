@@ -260,7 +260,7 @@ public class PlayerEquip : MonoBehaviour
 		
 		if (!slotLocked[1])
 		{
-			if (eq.rarity == Rarity.normal)
+			if (eq.rarity == Rarity.common)
 			{
 				eq.subOption2.option = Options.None;
 				eq.subOption2.value  = 0;
@@ -273,7 +273,7 @@ public class PlayerEquip : MonoBehaviour
 		
 		if (!slotLocked[2])
 		{
-			if (eq.rarity == Rarity.normal || eq.rarity == Rarity.rare)
+			if (eq.rarity == Rarity.common || eq.rarity == Rarity.rare)
 			{
 				eq.subOption3.option = Options.None;
 				eq.subOption3.value  = 0;

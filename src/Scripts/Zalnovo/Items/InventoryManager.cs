@@ -181,12 +181,12 @@ public class InventoryManager : MonoBehaviour {
 		option = (Options) random;
 		switch (option) {
 		case Options.ATK:
-			if (e.type != Type.Weapon) {
+			if (e.type != EquipmentType.weapon) {
 				option = Options.DEF;
 			}
 			break;
 		case Options.DEF:
-			if (e.type == Type.Weapon) {
+			if (e.type == EquipmentType.weapon) {
 				option = Options.ATK;
 			}
 			break;

@@ -37,7 +37,7 @@ public class EnemyBoss_Gigan : EnemyAI
 
     void Update()
     {
-        if (manager.state != GAME_STATE.PLAY)
+        if (manager.state != GAME_STATE.PLAYING)
         {
             anim.SetFloat("speed", 0f);
             return;

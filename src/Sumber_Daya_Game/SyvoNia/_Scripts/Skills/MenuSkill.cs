@@ -1184,7 +1184,7 @@ public class MenuSkill : MonoBehaviour {
     private string LearnedLevel(int lv)
     {
         string feedback;
-        switch (DataCon.current.selectedLanguage.ToLower())
+        switch (PlayerPrefs.GetString("lang").ToLower())
         {   
             case "id" :
                 feedback = "[FF0000][Terbuka Lv" + lv + "][-]";
