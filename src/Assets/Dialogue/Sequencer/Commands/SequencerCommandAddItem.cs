@@ -1,6 +1,4 @@
 using UnityEngine;
-using InventoryManager = global::InventoryManager;
-using ItemCategory = global::ItemCategory;
 using PixelCrushers.DialogueSystem;
 
 namespace PixelCrushers.DialogueSystem.SequencerCommands

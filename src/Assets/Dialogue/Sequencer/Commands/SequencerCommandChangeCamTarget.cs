@@ -1,6 +1,4 @@
 using UnityEngine;
-using CombatCamera = global::CombatCamera;
-using ActivePlayer = global::ActivePlayer;
 using PixelCrushers.DialogueSystem;
 
 namespace PixelCrushers.DialogueSystem.SequencerCommands

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ECDialogueUI = global::ECDialogueUI;
 using PixelCrushers.DialogueSystem;
 
 namespace PixelCrushers.DialogueSystem.SequencerCommands
