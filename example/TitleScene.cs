@@ -31,6 +31,8 @@ public static class TitleScene {
 		new GameObject("DifficultyManager").AddComponent<DifficultyManager>();
 		new GameObject("PlayTimeCounter").AddComponent<PlayTimeCounter>();
 		new GameObject("GoogleServiceManager").AddComponent<GoogleServiceManager>();
+		new GameObject("TimedBuff").AddComponent<TimedBuff>();
+		new GameObject("AdManager").AddComponent<AdManager>();
 	}
 
 	public static StartScreen Build() {

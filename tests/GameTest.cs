@@ -10,7 +10,7 @@ public abstract class GameTest : IDisposable {
 		Debug.printLogs = false;
 		Host.Reset();
 		PlayerPrefs.DeleteAll();
-		Random.InitState(1);
+		UnityEngine.Random.InitState(1);
 	}
 
 	public void Dispose() {

@@ -171,6 +171,11 @@ namespace UnityEngine {
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 	}
 
+	public static class Screen {
+		public static int width = 1280;
+		public static int height = 720;
+	}
+
 	public static class GUI {
 		public static void Label(Rect position, string text) { }
 	}
