@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
+// Burning Field: a field of fire that hits everything on it a few times and keeps its victims burning.
 public class EdnaBurningField : MonoBehaviour
 {
     public float maxHit = 6;
@@ -9,57 +10,20 @@ public class EdnaBurningField : MonoBehaviour
     public float burnDuration = 3f;
     public float burnDamage = 0.3f;
 
-    float damage;
-    float critical;
-
-    Transform source;
-
     public void SetDamage(Transform src, float dmg, float crit)
     {
-        damage = dmg;
-        critical = crit;
-        source = src;
-        StartCoroutine(CommenceAttack());
+        StartCoroutine(CommenceAttack(src, dmg, crit));
     }
 
-    IEnumerator CommenceAttack()
+    IEnumerator CommenceAttack(Transform source, float damage, float critical)
     {
-        int i = 0;
-        float finDmg;
-        float critRdm;
-        bool critHit;
-        bool dead;
-
-        while (i < maxHit)
+        for (int i = 0; i < maxHit; i++)
         {
-            finDmg = Random.Range(0.95f * damage, 1.05f * damage);
-            critRdm = Random.Range(0, 100);
-            critHit = critRdm <= critical ? true : false;
-
-            Collider[] victims = Physics.OverlapSphere(transform.position, radius, 1 << LayerMask.NameToLayer("Enemy")
-                | 1 << LayerMask.NameToLayer("Chest"));
-
-            foreach (Collider c in victims)
+            foreach (Transform t in GameUtility.AreaHit(transform.position, radius, source, damage, critical, 0, AttackType.blow))
             {
-                if (c.CompareTag("Enemy"))
-                {
-                    c.GetComponent<EnemyHealth>().TakeDamage(source, finDmg, critHit, 0, false, out dead);
-                    //the field keeps its victims burning
-                    DebuffManager.instance.InflictDebuff(c.transform, Debuff.burn, burnDuration, finDmg * burnDamage);
-
-                    if (critHit)
-                    {
-                        HudManager.instance.CritFx(c.transform, true, AttackType.blow);
-                    }
-                }
-                if (c.CompareTag("Chest"))
-                {
-                    c.GetComponent<TreasureChest>().Open();
-                }
+                DebuffManager.instance.InflictDebuff(t, Debuff.burn, burnDuration, damage * burnDamage);
             }
-
             yield return new WaitForSeconds(interval);
-            i++;
         }
     }
 }
