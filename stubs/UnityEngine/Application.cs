@@ -9,7 +9,7 @@ namespace UnityEngine {
 	public enum RuntimePlatform { WindowsPlayer, LinuxPlayer, Android, IPhonePlayer }
 
 	public static class Application {
-		public static bool isQuitting { get; private set; }
+		public static bool isQuitting { get; internal set; }
 		public static readonly List<string> openedUrls = new List<string>();
 
 		public static RuntimePlatform platform {

@@ -65,6 +65,8 @@ namespace UnityEngine {
 			Time.ResetClock();
 			Input.ResetState();
 			Physics.ResetState();
+			AudioListener.volume = 1f;
+			Application.isQuitting = false;
 			Errors.Clear();
 		}
 	}
