@@ -159,9 +159,6 @@ public class ECDialogueUI : MonoBehaviour, IDialogueUI
 
 	public void Skip(){
 		DialogueManager.StopConversation();
-		if (closeClip){ m_audio.PlayOneShot(closeClip, 0.5f); }
-		dialoguePanel.GetComponent<TweenAlpha>().PlayReverse();
-		StartCoroutine(EndInteraction());
 	}
 
 
