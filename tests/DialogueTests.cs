@@ -177,7 +177,7 @@ public class DialogueTests : GameTest {
 	}
 
 	[Fact]
-	public void AStageListenerPlaysTheHerosOpeningAndLendsItsLuaFunctions() {
+	public void AStageListenerAfterACutscenePlaysTheHerosOpeningWithItsSkipRuleAndLuaFunctions() {
 		Host.RegisterScene("1-0-1", () => {
 			DialogueScene.Build();
 			var go = new GameObject("Listener");
@@ -191,7 +191,12 @@ public class DialogueTests : GameTest {
 		PlayerPrefs.SetString("selected", "edna");
 		DialogueScene.Write("edna/1-0-1/0", new DialogueEntry { actor = DialogueScene.Edna, text = "This way.", script = "SetHighlight(1)" },
 			new DialogueEntry { actor = DialogueScene.Edna, text = "Done.", script = "SetHighlight(5)" });
-		UnityEngine.SceneManagement.SceneManager.LoadScene("1-0-1");
+		Host.RegisterScene("intro", () => CutsceneTests.Room("intro", "1-0-1", false, false));
+		DialogueScene.Write("intro", DialogueScene.Line(DialogueScene.Narrator, "Years later."));
+		UnityEngine.SceneManagement.SceneManager.LoadScene("intro");
+		Host.RunSeconds(1f);
+		ui.Skip();
+		Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "1-0-1", 3f));
 		Host.RunSeconds(1f);
 		Assert.Equal("This way.", ui.line.text);
 		Assert.False(ui.skipBtn.activeSelf);

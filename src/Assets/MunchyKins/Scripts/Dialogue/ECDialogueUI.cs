@@ -85,7 +85,7 @@ public class ECDialogueUI : MonoBehaviour, IDialogueUI
 		ShowDialogue();
 		EnableContinue();
 
-		try{
+		if (GameConversationListener.instance) try{
 			if (GameConversationListener.instance.disableSkip){
 				skipBtn.SetActive(false);
 			} else {
@@ -93,7 +93,7 @@ public class ECDialogueUI : MonoBehaviour, IDialogueUI
 			}
 		} catch { }
 
-		try{
+		if (DialogueRoom.instance) try{
 			if (DialogueRoom.instance.disableSkip){
 				skipBtn.SetActive(false);
 			} else {
