@@ -26,7 +26,7 @@ public class MapSelector : MonoBehaviour {
 	void Start () 
 	{
 		writer = stageName.GetComponent<TypewriterEffect>();
-		int index = GameDataManager.instance.stageProgress;
+		int index = GameDataManager.instance.stageProgress - 1;
 		
 		MapStage[] allmap = mapRoot.GetComponentsInChildren<MapStage>();
 		foreach(MapStage temp in allmap)
@@ -64,7 +64,7 @@ public class MapSelector : MonoBehaviour {
 
 	public void GoToLoadingScreen()
 	{
-		PlayerPrefs.SetInt("loadlevel", current.stageNumber);
+		PlayerPrefs.SetString("loadLevel", current.stageNumber.ToString());
 		StartCoroutine(ChangeScene("load"));
 	}
 
