@@ -73,8 +73,4 @@ public static class DialogueScene {
 		Input.Press(KeyCode.Mouse0);
 		Host.RunSeconds(seconds);
 	}
-
-	public static UILabel Label(GameObject go) {
-		return go.GetComponent<UILabel>();
-	}
 }
