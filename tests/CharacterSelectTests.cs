@@ -105,14 +105,12 @@ public class CharacterSelectTests : GameTest {
 	[Fact]
 	public void PickingAHeroInTheDialogueSavesItAndEndsTheConversation() {
 		TitleScene.BuildManagers();
-		DialogueManager.databaseToUse = new DialogueDatabase();
-		DialogueManager.databaseToUse.conversations.Add(new Conversation { title = "prolog/choose", entries = {
-			new DialogueEntry { actor = new Actor { Name = "Edna" }, text = "Who comes with me?" } } });
-		ECDialogueUI ui = DialogueScene.BuildUI();
+		DialogueScene.Build();
+		DialogueScene.Write("prolog/choose", DialogueScene.Line(DialogueScene.Edna, "Who comes with me?"));
 		var choice = new GameObject("choice").AddComponent<Event_CharacterSelect>();
-		Host.Frame();
-		DialogueManager.StartConversation("prolog/choose");
-		Host.Frame();
+		GameDataManager.instance.PlayConversation("prolog/choose", 0f);
+		Host.RunSeconds(0.1f);
+		ECDialogueUI ui = DialogueScene.UI;
 		Assert.True(DialogueManager.IsConversationActive);
 		Assert.True(ui.dialoguePanel.activeSelf);
 
@@ -123,33 +121,5 @@ public class CharacterSelectTests : GameTest {
 		Assert.False(choice.gameObject.activeSelf);
 		Assert.False(ui.dialoguePanel.activeSelf);
 		Assert.Empty(Host.Errors);
-	}
-}
-
-// The dialogue UI (ECDialogueUI) with the children its Awake and subtitles use.
-public static class DialogueScene {
-	public static ECDialogueUI BuildUI() {
-		var root = new GameObject("DialogueUI");
-		root.SetActive(false);
-		root.AddComponent<AudioSource>();
-		var ui = root.AddComponent<ECDialogueUI>();
-		ui.dialoguePanel = Nodes.Child(root, "panel", false);
-		ui.dialoguePanel.AddComponent<UIWidget>();
-		ui.dialoguePanel.AddComponent<TweenAlpha>().enabled = false;
-		ui.line = Nodes.Child<UILabel>(ui.dialoguePanel, "line");
-		ui.line.gameObject.AddComponent<TypewriterEffect>();
-		ui.nameLbl = Nodes.Child<UILabel>(ui.dialoguePanel, "name");
-		ui.endLineNotifier = Nodes.Child(ui.dialoguePanel, "end");
-		ui.portrait = Nodes.Child<UITexture>(ui.dialoguePanel, "portrait");
-		ui.skipBtn = Nodes.Child(ui.dialoguePanel, "skip");
-		ui.tutHighlight = new GameObject[0];
-		ui.response = Nodes.Child(ui.dialoguePanel, "response", false);
-		Nodes.Child<UILabel>(Nodes.Child(ui.response, "Yes"), "Label");
-		Nodes.Child<UILabel>(Nodes.Child(ui.response, "No"), "Label");
-		ui.blocker = Nodes.Child(root, "blocker", false);
-		ui.blocker.AddComponent<UISprite>();
-		root.SetActive(true);
-		DialogueManager.DialogueUI = ui;
-		return ui;
 	}
 }

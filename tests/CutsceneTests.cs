@@ -5,7 +5,7 @@ using Xunit;
 
 public class CutsceneTests : GameTest {
 	static TweenAlpha Fade(GameObject parent, string name) {
-		GameObject go = DialogueScene.Child(parent, name);
+		GameObject go = Nodes.Child(parent, name);
 		go.AddComponent<UIWidget>();
 		var fade = go.AddComponent<TweenAlpha>();
 		fade.enabled = false;
@@ -68,24 +68,24 @@ public class CutsceneTests : GameTest {
 		go.SetActive(false);
 		go.AddComponent<AudioSource>();
 		var p = go.AddComponent<Prologue_World>();
-		p.background = DialogueScene.Child(go, "Background").AddComponent<UITexture>();
+		p.background = Nodes.Child(go, "Background").AddComponent<UITexture>();
 		p.black = Fade(go, "Black");
 		p.white = Fade(go, "White");
 		p.bottomText = Fade(go, "Bottom").gameObject.AddComponent<UILabel>();
 		p.bottomText.gameObject.AddComponent<TypewriterEffect>().onFinished.Add(new EventDelegate(p, "TypeEnd"));
 		p.middleText = Fade(go, "Middle").gameObject.AddComponent<UILabel>();
-		p.sview = DialogueScene.Child(go, "ScrollView").AddComponent<Animator>();
+		p.sview = Nodes.Child(go, "ScrollView").AddComponent<Animator>();
 		p.sview.gameObject.AddComponent<Prologue_World_AnimatorListener>();
 		p.lines = new[] {
 			new Prologue_World.TextInfo { background = first, lines = new[] { "Long ago...", "Demons came." } },
 			new Prologue_World.TextInfo { lines = new[] { "Heroes rose." } } };
 		p.midBg = middle;
 		p.middles = new[] { "Four heroes." };
-		p.notifier = DialogueScene.Child(go, "Notifier");
-		p.GG = DialogueScene.Child(go, "GG");
-		p.mainAudio = DialogueScene.Child(go, "Music").AddComponent<AudioSource>();
-		p.skipBtn = DialogueScene.Child(go, "Skip");
-		p.confirmSkip = DialogueScene.Child(go, "Confirm");
+		p.notifier = Nodes.Child(go, "Notifier");
+		p.GG = Nodes.Child(go, "GG");
+		p.mainAudio = Nodes.Child(go, "Music").AddComponent<AudioSource>();
+		p.skipBtn = Nodes.Child(go, "Skip");
+		p.confirmSkip = Nodes.Child(go, "Confirm");
 		p.skipBtn.SetActive(false);
 		p.confirmSkip.SetActive(false);
 		go.SetActive(true);

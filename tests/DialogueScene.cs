@@ -23,18 +23,18 @@ public static class DialogueScene {
 
 	static GameObject Prefab() {
 		GameObject root = Host.Prefab("DialogueUI");
-		GameObject panel = Child(root, "Panel"), response = Child(root, "Response"), blocker = Child(root, "Blocker");
-		GameObject yes = Child(Child(response, "Yes"), "Label"), no = Child(Child(response, "No"), "Label");
+		GameObject panel = Nodes.Child(root, "Panel"), response = Nodes.Child(root, "Response"), blocker = Nodes.Child(root, "Blocker");
+		GameObject yes = Nodes.Child(Nodes.Child(response, "Yes"), "Label"), no = Nodes.Child(Nodes.Child(response, "No"), "Label");
 		root.AddComponent<AudioSource>();
 		var ui = root.AddComponent<ECDialogueUI>();
 		ui.dialoguePanel = panel;
-		ui.line = Child(panel, "Line").AddComponent<UILabel>();
+		ui.line = Nodes.Child(panel, "Line").AddComponent<UILabel>();
 		ui.line.gameObject.AddComponent<TypewriterEffect>().onFinished.Add(new EventDelegate(ui, "OnTypeWriterFinished"));
-		ui.nameLbl = Child(panel, "Name").AddComponent<UILabel>();
-		ui.endLineNotifier = Child(panel, "Notifier");
-		ui.portrait = Child(panel, "Portrait").AddComponent<UITexture>();
-		ui.skipBtn = Child(panel, "Skip");
-		ui.tutHighlight = new[] { Child(root, "Highlight0"), Child(root, "Highlight1") };
+		ui.nameLbl = Nodes.Child(panel, "Name").AddComponent<UILabel>();
+		ui.endLineNotifier = Nodes.Child(panel, "Notifier");
+		ui.portrait = Nodes.Child(panel, "Portrait").AddComponent<UITexture>();
+		ui.skipBtn = Nodes.Child(panel, "Skip");
+		ui.tutHighlight = new[] { Nodes.Child(root, "Highlight0"), Nodes.Child(root, "Highlight1") };
 		ui.response = response;
 		ui.blocker = blocker;
 		ui.showClip = ShowClip;
@@ -50,12 +50,6 @@ public static class DialogueScene {
 		foreach (GameObject off in new[] { panel, response, blocker, ui.tutHighlight[0], ui.tutHighlight[1] })
 			off.SetActive(false);
 		return root;
-	}
-
-	public static GameObject Child(GameObject parent, string name) {
-		var go = new GameObject(name);
-		go.transform.SetParent(parent.transform);
-		return go;
 	}
 
 	// Puts the conversation in the database under its title (replacing one of that title); entries play in order.

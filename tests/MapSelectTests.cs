@@ -12,10 +12,10 @@ public class MapSelectTests : GameTest {
 		view.gameObject.AddComponent<UIScrollView>();
 		stages = new GameObject[4];
 		for (int i = 0; i < 4; i++) {
-			GameObject go = stages[i] = DialogueScene.Child(view.gameObject, "Stage" + (i + 1));
+			GameObject go = stages[i] = Nodes.Child(view.gameObject, "Stage" + (i + 1));
 			go.transform.localPosition = new Vector3(100f * i, 0f, 0f);
 			go.AddComponent<UICenterOnClick>();
-			DialogueScene.Child(go, "Selected").SetActive(false);
+			Nodes.Child(go, "Selected").SetActive(false);
 			add(i, go);
 		}
 	}
@@ -70,9 +70,9 @@ public class MapSelectTests : GameTest {
 			var loading = new GameObject("Loading");
 			loading.SetActive(false);
 			var load = loading.AddComponent<LoadLevel>();
-			load.progressBar = DialogueScene.Child(loading, "Bar").AddComponent<UISlider>();
-			load.tap = DialogueScene.Child(loading, "Tap");
-			load.chara = new[] { DialogueScene.Child(loading, "Hero").AddComponent<Animator>() };
+			load.progressBar = Nodes.Child(loading, "Bar").AddComponent<UISlider>();
+			load.tap = Nodes.Child(loading, "Tap");
+			load.chara = new[] { Nodes.Child(loading, "Hero").AddComponent<Animator>() };
 			loading.SetActive(true);
 		});
 		selector.GoToLoadingScreen();
