@@ -206,6 +206,7 @@ public class PlayerStatusWindow : MonoBehaviour {
 			break;
 		}
 
+		dmg = def = crit = atkSpeed = hp = hpRegen = mp = mpRegen = cdRed = stunResist = flameResist = iceResist = poisonResist = 0;
 		cancel.SetActive(false);
 		confirm.SetActive(false);
 		
@@ -312,27 +313,27 @@ public class PlayerStatusWindow : MonoBehaviour {
 		Vit.text = tempVit.ToString();
 
 		if((int)player.character == 0 || player.character == Character.Louisa || player.character == Character.Soul) {
-			player.damage += player.Patk() * eq_STR;
+			eq_dmg += player.Patk() * eq_STR;
 		}
 		
-		player.defense += player.Def() * eq_STR;
-		player.stunResist += player.Stun() * eq_STR;
-		player.critical += player.Crit() * eq_AGI;
-		player.cooldownRed += player.CdRed() * eq_AGI;
-		player.attackSpeed += player.Aspd() * eq_AGI;
+		eq_def += player.Def() * eq_STR;
+		eq_stunResist += player.Stun() * eq_STR;
+		eq_crit += player.Crit() * eq_AGI;
+		eq_cdRed += player.CdRed() * eq_AGI;
+		eq_atkSpeed += player.Aspd() * eq_AGI;
 		
 		if(player.character == Character.Edna) {
-			player.damage += player.Matk() * eq_INT;
+			eq_dmg += player.Matk() * eq_INT;
 		}
 		
-		player.mp += player.Mp() * eq_INT;
-		player.mpRegen += player.MpRegen() * eq_INT;
+		eq_mp += player.Mp() * eq_INT;
+		eq_mpRegen += player.MpRegen() * eq_INT;
 
-		player.flameResist += player.EleRes() * eq_VIT;
-		player.iceResist += player.EleRes() * eq_VIT;
-		player.poisonResist += player.EleRes() * eq_VIT;
-		player.hp += player.Hp() * eq_VIT;
-		player.hpRegen += player.HpRegen() * eq_VIT;
+		eq_flameResist += player.EleRes() * eq_VIT;
+		eq_iceResist += player.EleRes() * eq_VIT;
+		eq_poisonResist += player.EleRes() * eq_VIT;
+		eq_hp += player.Hp() * eq_VIT;
+		eq_hpRegen += player.HpRegen() * eq_VIT;
 	}
 
 	void SetAlsPassive() {
@@ -340,7 +341,7 @@ public class PlayerStatusWindow : MonoBehaviour {
 	}
 	
 	void SetEdnaPassive() {
-		p_dmg = Mathf.FloorToInt(charReference.passive1ValA/100f * (dmg+eq_dmg));
+		p_dmg = Mathf.FloorToInt(charReference.passive1ValA/100f * (player.damage+eq_dmg));
 		p_cd = charReference.passive3ValA;
 	}
 	
