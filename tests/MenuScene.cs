@@ -25,7 +25,8 @@ public static class MenuScene {
 	}
 
 	public static Parts Build(string hero = "alaster") {
-		PlayerPrefs.SetString("selected", hero);
+		if (hero != null)
+			PlayerPrefs.SetString("selected", hero);
 		if (GameDataManager.instance == null)
 			TitleScene.BuildManagers();
 		var p = new Parts { gdm = GameDataManager.instance };
@@ -43,24 +44,26 @@ public static class MenuScene {
 		m.spendMoneyClip = new AudioClip { name = "spend" };
 		m.noMoneyClip = new AudioClip { name = "noMoney" };
 
-		// gear data: every weapon id for every hero (a sword with two auras, a shield for Alaster), costumes with id = index
+		// gear data: every weapon id for every hero (a sword with two auras, a shield for Alaster, a staff that follows Edna's hand)
 		p.gear = Node(r, "GearChangeManager").AddComponent<GearChangeManager>();
-		GameObject sword = Host.Prefab("sword"), shield = Host.Prefab("shield");
-		foreach (GameObject w in new[] { sword, shield }) {
+		GameObject sword = Host.Prefab("sword"), shield = Host.Prefab("shield"), staff = Host.Prefab("staff");
+		foreach (GameObject w in new[] { sword, shield, staff }) {
 			var aura = w.AddComponent<WeaponAura>();
 			aura.auras = new[] { Node(w.transform, "aura5"), Node(w.transform, "aura10") };
 			aura.fromLevel = new[] { 5, 10 };
-			w.AddComponent<FollowObject>();
 		}
-		var gears = new List<GearChangeManager.GearData>();
-		var skins = new List<GearChangeManager.MeshSkinData>();
-		foreach (string id in weapons) {
-			bool none = id == "aweapon";
-			gears.Add(new GearChangeManager.GearData { id = id, prefab1 = none ? null : sword, prefab2 = none ? null : shield });
-			skins.Add(new GearChangeManager.MeshSkinData { id = id, mesh = new Mesh { name = id }, material = new Material() });
+		staff.AddComponent<FollowObject>();
+		GearChangeManager.GearData[] swords = new GearChangeManager.GearData[weapons.Length], staffs = new GearChangeManager.GearData[weapons.Length];
+		var skins = new GearChangeManager.MeshSkinData[weapons.Length];
+		for (int i = 0; i < weapons.Length; i++) {
+			bool none = i == 0;
+			swords[i] = new GearChangeManager.GearData { id = weapons[i], prefab1 = none ? null : sword, prefab2 = none ? null : shield };
+			staffs[i] = new GearChangeManager.GearData { id = weapons[i], prefab1 = none ? null : staff };
+			skins[i] = new GearChangeManager.MeshSkinData { id = weapons[i], mesh = new Mesh { name = weapons[i] }, material = new Material() };
 		}
-		p.gear.alasterWeapon = p.gear.ednaWeapon = p.gear.louisaAura = p.gear.soulWeapon = gears.ToArray();
-		p.gear.louisaWeapon = skins.ToArray();
+		p.gear.alasterWeapon = p.gear.louisaAura = p.gear.soulWeapon = swords;
+		p.gear.ednaWeapon = staffs;
+		p.gear.louisaWeapon = skins;
 		p.gear.alasterCostume = Costumes("alaster", 5);
 		p.gear.ednaCostume = Costumes("edna", 5);
 		p.gear.louisaCostume = Costumes("louisa", 5);
