@@ -8,7 +8,8 @@ using UnityEngine;
 // adds InventoryGUIButton slots before the first frame), the costume viewer, GearChangeManager, the stage select, the orbit
 // camera, the tutorial buttons and the UI root the dialogue UI goes under. All is built under an inactive root, switched on at
 // the end. The top-right windows (settings, prize box, attendance, ...) and the shops are plain objects: a test adds the
-// components its job needs. No frame is run: a test may change the save before the first Host.Frame().
+// components its job needs. The tutorial conversations replace DialogueManager.databaseToUse (add others after Build). No frame
+// is run: a test may change the save before the first Host.Frame(). Build(null) keeps the saved hero (as a scene builder would).
 public static class MenuScene {
 	public static readonly string[] heroes = { "alaster", "edna", "louisa", "soul" };
 	public static readonly string[] weapons = { "aweapon", "a01swordc", "a01swordr", "a10sworde", "e01staffc", "l01bowc", "s01scythec" };
