@@ -31,14 +31,13 @@ public static class MenuScene {
 		if (GameDataManager.instance == null)
 			TitleScene.BuildManagers();
 		var p = new Parts { gdm = GameDataManager.instance };
-		if (p.gdm.dialogueUI == null)
-			p.gdm.dialogueUI = DialogueUI();
-		DialogueManager.databaseToUse = Conversations("tutorial/status", "tutorial/skill", "tutorial/inventory", "tutorial/merchant");
+		foreach (string title in new[] { "tutorial/status", "tutorial/skill", "tutorial/inventory", "tutorial/merchant" })
+			DialogueScene.Write(title, DialogueScene.Line(new Actor { Name = "Lea" }, title));
 
 		var root = new GameObject("menu");
 		root.SetActive(false);
-		Transform r = root.transform, ui = Node(r, "UI Root").transform;
-		ui.gameObject.AddComponent<ECUIRoot>();
+		Transform r = root.transform, ui = DialogueScene.Build().transform;
+		ui.SetParent(r, false);
 		GameObject main = Node(r, "MainMenu");
 		main.AddComponent<AudioSource>();
 		MainMenu m = p.menu = main.AddComponent<MainMenu>();
@@ -255,31 +254,6 @@ public static class MenuScene {
 		return p;
 	}
 
-	// The dialogue UI prefab GameDataManager puts under the UI root: the panel, the typed line, the name, the portrait.
-	public static GameObject DialogueUI() {
-		GameObject ui = Host.Prefab("DialogueUI");
-		Transform t = ui.transform;
-		GameObject panel = Node(t, "Panel");
-		panel.AddComponent<UIWidget>();
-		panel.AddComponent<TweenAlpha>().enabled = false;
-		UILabel line = Add<UILabel>(panel, "Line");
-		var writer = line.gameObject.AddComponent<TypewriterEffect>();
-		ui.AddComponent<AudioSource>();
-		var d = ui.AddComponent<ECDialogueUI>();
-		d.dialoguePanel = panel;
-		d.line = line;
-		d.nameLbl = Add<UILabel>(panel, "Name");
-		d.portrait = Add<UITexture>(panel, "Portrait");
-		d.endLineNotifier = Node(panel.transform, "End");
-		d.skipBtn = Node(panel.transform, "Skip");
-		d.response = Node(t, "Response");
-		Labels(t, "Response/Yes/Label", "Response/No/Label");
-		d.blocker = Add<UISprite>(ui, "Blocker").gameObject;
-		d.tutHighlight = new GameObject[0];
-		writer.onFinished.Add(new EventDelegate(d, "OnTypeWriterFinished"));
-		return ui;
-	}
-
 	// a piece of the equipment sheet as a hero's save holds it, with one sub-option
 	public static string Gear(string id, int enhance, Options sub, float value) {
 		Equipment e = InventoryManager.instance.equipDatabase.GetItem(id);
@@ -287,14 +261,6 @@ public static class MenuScene {
 		e.subOption1.option = sub;
 		e.subOption1.value = value;
 		return e.GetJsonData();
-	}
-
-	// one entry each, spoken by Lea, whose text is the title
-	static DialogueDatabase Conversations(params string[] titles) {
-		var db = new DialogueDatabase();
-		foreach (string title in titles)
-			db.conversations.Add(new Conversation { title = title, entries = { new DialogueEntry { actor = new Actor { Name = "Lea" }, text = title } } });
-		return db;
 	}
 
 	// tier t: damage 100 + 50t % (+10 a level, 7: +80), cooldown 4 + 2t s (-0.5 a level), attribute t s (+0.5); exp per use 5, 10, 20, ...
@@ -373,23 +339,14 @@ public static class MenuScene {
 	}
 
 	public static T Add<T>(Component root, string path) where T : Component {
-		return Node(root.transform, path).AddComponent<T>();
+		return Nodes.Child<T>(root.gameObject, path);
 	}
 
 	public static T Add<T>(GameObject root, string path) where T : Component {
-		return Node(root.transform, path).AddComponent<T>();
+		return Nodes.Child<T>(root, path);
 	}
 
-	// the object at the path under root, made with the missing parts of the path
 	public static GameObject Node(Transform root, string path) {
-		foreach (string name in path.Split('/')) {
-			Transform next = root.Find(name);
-			if (next == null) {
-				next = new GameObject(name).transform;
-				next.SetParent(root, false);
-			}
-			root = next;
-		}
-		return root.gameObject;
+		return Nodes.Child(root.gameObject, path);
 	}
 }

@@ -1,16 +1,25 @@
 using UnityEngine;
 
-// Scene-building shorthand for the tests: a child made under a parent that is still inactive, as a scene file holds it.
+// Scene-building shorthand for the tests: the object at a path under a parent that is still inactive, made with the
+// missing parts of the path, as a scene file holds it.
 public static class Nodes {
-	public static GameObject Child(GameObject parent, string name, bool active = true) {
-		var go = new GameObject(name);
-		go.transform.SetParent(parent.transform);
-		go.SetActive(active);
-		return go;
+	public static GameObject Child(GameObject parent, string path, bool active = true) {
+		Transform root = parent.transform;
+		foreach (string name in path.Split('/')) {
+			Transform next = root.Find(name);
+			if (next == null) {
+				next = new GameObject(name).transform;
+				next.SetParent(root, false);
+			}
+			root = next;
+		}
+		if (!active)
+			root.gameObject.SetActive(false);
+		return root.gameObject;
 	}
 
-	public static T Child<T>(GameObject parent, string name, bool active = true) where T : Component {
-		return Child(parent, name, active).AddComponent<T>();
+	public static T Child<T>(GameObject parent, string path, bool active = true) where T : Component {
+		return Child(parent, path, active).AddComponent<T>();
 	}
 
 	// Sets a serialized field by its name, as the inspector does.
