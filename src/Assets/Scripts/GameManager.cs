@@ -483,7 +483,8 @@ public class GameManager : MonoBehaviour {
 		state = GAME_STATE.HOLD;
 		screenFade.SetTrigger("fadeout");
 		GameDataManager.instance.conversation.GameScene(false);
-		PlayerPrefs.SetInt("stageId", stage.stageIndex);
+		if(stage)	//	the endless fortress has no stage data
+			PlayerPrefs.SetInt("stageId", stage.stageIndex);
 		yield return new WaitForSeconds(1f);
 		PlayerPrefs.SetString("loadLevel", "menu");
 		Application.LoadLevel("load");	

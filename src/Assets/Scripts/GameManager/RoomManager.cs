@@ -95,7 +95,7 @@ public class RoomManager : MonoBehaviour {
 		currentWave = 0;
 		if(!isEndlessFortress)
 		{
-			GameManager.instance.SetWaveTxt(currentWave, stage.roomData[currentRoom].waves.Length);
+			GameManager.instance.SetWaveTxt(currentWave, stage.roomData[currentRoom + 1].waves.Length);
 		}
 		
 		StopAllCoroutines();
