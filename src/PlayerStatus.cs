@@ -361,8 +361,9 @@ public class PlayerStatus : MonoBehaviour {
 		
 		IncreaseAllAttribute ();
 		MaxFury();
-		maxExp = gdm.expTable.table [level - 1].nextLevelExp;
 		level++;
+		if (level < maxLevel)
+			maxExp = gdm.expTable.table [level - 1].nextLevelExp;
 		attributes.level = level;
 		gdm.DataUpdated ();
 		if (level == maxLevel) {
@@ -448,13 +449,11 @@ public class PlayerStatus : MonoBehaviour {
 	public void HittingEnemy(){
 		if (!furyActivated) {
 			if (furyPoint < maxFury) {
-				if (!chargeCooldown) {
-					chargeCooldown = true;
-				}
 				if (chargeCooldown) {
 					furyPoint += furyOnCd + furyOnCd * temper/100;
 				} else {
 					furyPoint += furyOnAttack + furyOnAttack * temper/100;
+					chargeCooldown = true;
 				}
 				if (furyPoint >= maxFury) {
 					manager.FuryReady ();

@@ -101,6 +101,8 @@ public class StageTests : GameTest {
 		enemy.SendMessage("Attack");
 		Assert.Equal("0/300", s.Text("hp/value"));
 		Assert.True(s.gm.lose);
+		StageScene.Button("Btn_GU").Press();
+		Assert.DoesNotContain("guard", s.Anim.triggerLog);
 		Assert.True(Host.RunUntil(() => ResultShown(s)));
 		Assert.True(s.Find("result/lose").activeSelf);
 		Assert.False(s.Find("result/win").activeSelf);

@@ -20,7 +20,7 @@ public class SkillButton : MonoBehaviour
 	{
 		if(ready) return;
 
-		remainingTime = 0;
+		remainingTime -= Time.deltaTime;
 		sprite.fillAmount = remainingTime / cooldown;
 
 		if(remainingTime <= 0){

@@ -87,9 +87,8 @@ public class CriticalFX : MonoBehaviour {
         if (!isFlashing) StartCoroutine(this.Flashes());
 
         //cam shake and time break
-        if (timeBreak)
+        if (timeBreak && !overrideTimeBreak)
         {
-            timeBreak = !overrideTimeBreak;
 
             if (magnitude > 0 && !isShaking)
             {
