@@ -181,7 +181,7 @@ public class HeroTests : GameTest {
 	}
 
 	[Fact]
-	public void APotionAndALifeOrbHealTheHero() {
+	public void AnHpPotionHealsTheHero() {
 		Save(a => a.hpRegen = 0);
 		Gdm.consume.ChangeItem(ConsumeSlot.A, InventoryManager.instance.consumeDatabase.GetItem("medred"), 3);
 		var s = new StageScene { stats = StageScene.Stats(1, 200, 1000, 0, 20, 10) }.Load();
@@ -193,9 +193,28 @@ public class HeroTests : GameTest {
 		Assert.Equal(hp + 90, Hp(s));
 		Assert.Equal("2", s.Text("GUI mid/Control GUI/BtnConsumeA/Label"));
 		Assert.Contains("\"amountA\":2", PlayerPrefs.GetString("consumable"));
-		ItemDropManager.instance.LifeOrbDrop(StageScene.Enemies()[0].transform, 5);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void ABurnHurtsAnEnemyEachSecondAndItsLifeOrbsHealTheHero() {
+		Save(a => a.hpRegen = 0);
+		var s = new StageScene { stats = StageScene.Stats(1, 100, 1000, 0, 20, 10) }.Load();
+		s.Hero.block = 0;
 		Host.RunSeconds(3);
-		Assert.Equal(hp + 95, Hp(s));
+		EnemyHealth enemy = StageScene.Enemies()[0];
+		enemy.SendMessage("Attack");
+		int hp = Hp(s);
+		s.gm.SetEnergyLeechConversion(0.5f);
+		DebuffManager.instance.InflictDebuff(enemy.transform, Debuff.burn, 2, 10);
+		Material body = enemy.transform.Find("body").GetComponent<Renderer>().material;
+		Assert.Equal(Color.red, body.color);
+		Host.RunSeconds(2);
+		Assert.Equal(0.98f, enemy.hpPercent(), 4);
+		Assert.Null(enemy.debuff);
+		Assert.Equal(Color.white, body.color);
+		Host.RunSeconds(3);
+		Assert.Equal(hp + 10, Hp(s));
 		Assert.Empty(Host.Errors);
 	}
 

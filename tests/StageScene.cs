@@ -15,7 +15,7 @@ public class StageScene {
 	public string scene = "1-1", hero = "alaster", next = "1-2";
 	public int stageIndex = 1, perWave = 2;
 	public int[] waves = { 2, 1 };			// waves of each room (one room per entry); floors for the endless fortress
-	public bool endless, conversation;
+	public bool endless, conversation;		// conversation: GameConversationListener.begin (the dialogue UI and database are the test's part)
 	public StageData.BaseStats stats = Stats(1, 10, 100, 0, 20, 10);
 	public GameObject enemy;				// the wave enemy; Enemy() if none
 	public Action<GameObject> heroHook;
@@ -120,6 +120,9 @@ public class StageScene {
 		gm.waveText = Node<UILabel>(ui, "wave");
 		gm.bossHpBar = Node(ui, "bossHp", false);
 		Node<UILabel>(gm.bossHpBar.transform, "Label");
+		HpBarFollow bossBar = gm.bossHpBar.AddComponent<HpBarFollow>();
+		bossBar.boss = true;
+		bossBar.hpBar = gm.bossHpBar.AddComponent<UISlider>();
 		gm.furyReady = Node(ui, "furyReady", false);
 		gm.furyGlow = Node(ui, "furyGlow", false);
 		gm.furyTweenColor = Node<UISprite>(ui, "furyBtn").gameObject.AddComponent<TweenColor>();

@@ -27,6 +27,7 @@ public class StageTests : GameTest {
 		Assert.Equal(new[] { 1, 2 }.Select(n => s.spawner.spawnPos[n - 1].position), wave.Select(e => e.transform.position));
 		Assert.All(wave, e => Assert.Equal(200, e.GetComponent<EnemyStatus>().hp));
 		s.HitAll(1000);
+		Assert.Equal("1000", string.Concat(s.ui.Find("bars").GetComponentInChildren<DamageHUD>().digit.Select(d => d.sprite2D?.name)));
 		Assert.Equal("Wave 2/2", s.Text("wave"));
 		Host.RunSeconds(2);
 		s.HitAll(1000);
@@ -68,10 +69,14 @@ public class StageTests : GameTest {
 	public void AReplayOffersRetryAndTheAdBonusAddsHalfTheGoldAgain() {
 		TitleScene.BuildManagers();
 		Gdm.stageProgress = 5;
+		PlayerPrefs.SetInt("premium", 1);
+		TimedBuff.instance.ExpBought();
 		var s = new StageScene { waves = new[] { 1 }, perWave = 1 }.Load();
+		Assert.Equal(new[] { "buff_vip", "buff_exp" }, s.ui.Find("buffs/table").GetComponentsInChildren<UISprite>().Select(i => i.spriteName));
 		Host.RunSeconds(2);
 		s.HitAll(1000);
 		Assert.True(Host.RunUntil(() => ResultShown(s)));
+		Assert.Equal("400", s.Text("result/exp/val"));
 		int gold = Gdm.gold;
 		Assert.InRange(gold, 8, 12);
 		Assert.True(s.Find("result/menu/double").activeSelf);
