@@ -63,14 +63,7 @@ public class StageScene {
 	}
 
 	static GameObject Node(Transform parent, string path, bool active = true) {
-		GameObject go = null;
-		foreach (string name in path.Split('/')) {
-			Transform t = parent ? parent.Find(name) : null;
-			go = t ? t.gameObject : new GameObject(name);
-			if (parent)
-				go.transform.SetParent(parent, false);
-			parent = go.transform;
-		}
+		GameObject go = Nodes.Child(parent.gameObject, path);
 		go.SetActive(active);
 		return go;
 	}
@@ -240,7 +233,8 @@ public class StageScene {
 			data.hell = Times(3);
 			data.abyss = Times(4);
 			data.roomData = waves.Select((w, r) => {
-				GameObject go = Node(null, "Room" + r, r == 0);
+				GameObject go = new GameObject("Room" + r);
+				go.SetActive(r == 0);
 				Transform spawn = Node(go.transform, "spawn").transform;
 				spawn.position = new Vector3(0, 0, r);
 				return new StageData.Stage {
