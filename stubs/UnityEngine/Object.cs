@@ -309,7 +309,7 @@ namespace UnityEngine {
 
 		public static bool IsSerializableClass(Type t) {
 			return !t.IsAbstract && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t)
-				&& (t.Attributes & TypeAttributes.Serializable) != 0 && t != typeof(decimal);
+				&& (t.Attributes & TypeAttributes.Serializable) != 0 && t != typeof(decimal) && t != typeof(string);
 		}
 	}
 }

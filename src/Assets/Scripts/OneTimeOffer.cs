@@ -42,6 +42,7 @@ public class OneTimeOffer : MonoBehaviour {
 			if(PlayerPrefs.GetInt("premium") == 1){
 				offerButton.SetActive(false);
 				gameObject.SetActive(false);
+				yield break;
 			}
 
 			float playTime = gdm.timeCounter;

@@ -93,6 +93,7 @@ public class Attendance : MonoBehaviour
 
     void OnInitialize(bool error, string errorMessage)
     {
+        SetConnectionStatus(!error);
     }
 
     void OnClaimPrizeDailyRewards(int d)

@@ -114,12 +114,19 @@ public class PrizeBox : MonoBehaviour
     {
         TimedRewards.onClaimPrize += OnClaimPrizeTimedRewards;
         TimedRewards.onCanClaim += OnCanClaim;
+        TimedRewards.onInitialize += OnInitialize;
     }
 
     void OnDisable()
     {
         TimedRewards.onClaimPrize -= OnClaimPrizeTimedRewards;
         TimedRewards.onCanClaim -= OnCanClaim;
+        TimedRewards.onInitialize -= OnInitialize;
+    }
+
+    void OnInitialize(bool error, string errorMessage)
+    {
+        SetConnectionStatus(!error);
     }
 
     void OnCanClaim()
