@@ -592,6 +592,7 @@ public class BlacksmithMenu : MonoBehaviour
                 {
                     // reset appraisal lock
                     ResetAppraisalLock();
+                    GetAppraisalCost();
                 }
                 break;
 
@@ -1194,7 +1195,7 @@ public class BlacksmithMenu : MonoBehaviour
         }
         {
             material_1 = CraftMaterials.dull_gem;
-            mat_amt_1 = UnityEngine.Random.Range(Mathf.CeilToInt(e.enhanceLevel / 2), e.enhanceLevel + 1);
+            mat_amt_1 = UnityEngine.Random.Range(Mathf.CeilToInt(e.enhanceLevel / 2f), e.enhanceLevel + 1);
 
             if (e.type == EquipmentType.armor)
             {
@@ -1470,7 +1471,7 @@ public class BlacksmithMenu : MonoBehaviour
 		else 
 		{
 			material_1 = CraftMaterials.dull_gem;
-			mat_amt_1 = UnityEngine.Random.Range(Mathf.CeilToInt(e.enhanceLevel / 2), e.enhanceLevel + 1);
+			mat_amt_1 = UnityEngine.Random.Range(Mathf.CeilToInt(e.enhanceLevel / 2f), e.enhanceLevel + 1);
 
 			if (e.type == EquipmentType.armor)
 			{
