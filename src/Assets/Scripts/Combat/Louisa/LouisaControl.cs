@@ -1021,7 +1021,7 @@ public class LouisaControl : CharacterControl
 
     void RapidShot()
     {
-        if (!status.HaveEnoughMP(2))
+        if (rapidShotCount >= 20f || !status.HaveEnoughMP(2))
         {
             StopRapidShot();
             return;
@@ -1272,8 +1272,8 @@ public class LouisaControl : CharacterControl
 
     public override void Ded()
     {
-        commandInput = canSkill = canMove = canRoll = false;
         StopRapidShot();
+        commandInput = canSkill = canMove = canRoll = false;
     }
 
     bool silenced = false;
