@@ -231,7 +231,7 @@ public class SoulControl : CharacterControl {
 
     if(soulCdTimer >= .2f){
 
-      soulAmount += acquiredSoul;
+      soulAmount = Mathf.Min(soulAmount + acquiredSoul, maxSoul);
 
       soulBeads.Draw(soulAmount);
 
