@@ -96,7 +96,7 @@ public class SoulDreadChasm : MonoBehaviour
         }
         
         Instantiate(dreadchasmEnd, transform.position, dreadchasmEnd.transform.rotation);
-        sc.DreadChasmEnd();
+        if (!forceEnd) sc.DreadChasmEnd();
         
         Destroy(gameObject);
         
