@@ -120,6 +120,7 @@ namespace UnityEngine {
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
+	[Serializable]
 	public struct LayerMask {
 		static readonly string[] names = new string[32];
 		public int value;
