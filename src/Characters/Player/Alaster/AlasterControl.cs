@@ -931,6 +931,7 @@ public class AlasterControl : CharacterControl
         status.skillC = status.SetSkillAttributes(3);
         btnSr.gameObject.SetActive(true);
         btnSr.OnPress = BtnRushPressed;
+        btnSr.OnRelease = BtnRushRelease;
         sbC = btnSr.GetComponent<SkillButton>();
 
         //log
