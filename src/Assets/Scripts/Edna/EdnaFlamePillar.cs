@@ -69,6 +69,7 @@ public class EdnaFlamePillar : MonoBehaviour
 
         foreach (Collider c in survivors)
         {
+            if (!c.CompareTag("Enemy")) continue;
             c.GetComponent<EnemyHealth>().TakeDamage(source, finDmg, critHit, 0, false, out dead);
             DebuffManager.instance.InflictDebuff(c.transform, Debuff.burn, burnDuration, finDmg * burnDamage);
         }
