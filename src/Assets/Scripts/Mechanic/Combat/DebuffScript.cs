@@ -88,9 +88,9 @@ public class DebuffScript : MonoBehaviour {
     public void Extend (float duration, float amount)
     {
         float newDuration = duration + ((extendedDuration / 100) * duration);
-        if (newDuration > m_duration)
+        if (newDuration > m_duration - time)
         {
-            m_duration = newDuration;
+            m_duration = time + newDuration;
         }
         if (amount > m_amount)
         {
