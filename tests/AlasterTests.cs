@@ -164,7 +164,7 @@ public class AlasterTests : GameTest {
 }
 
 // The heroes' skill prefabs as their prefabs hold them (for StageScene.heroHook), and a stage to try them in.
-public static class HeroSkills {
+public static partial class HeroSkills {
 	// The hero at level 20 with all four skills (the save edited further by edit), after its first two seconds in a
 	// stage of two sturdy imps that no blow pushes back: one 3 in front of it, the other moved 20 away; no critical hits.
 	public static StageScene Stage(string hero, Action<PlayerAttributes> edit = null) {

@@ -354,7 +354,7 @@ public class LouisaSoulTests : GameTest {
 }
 
 // Louisa's and Soul's skill prefabs as their hero prefabs hold them (given to the stage builder's heroHook).
-static class HeroSkills {
+public static partial class HeroSkills {
 	const int Mask = 1 << 9 | 1 << 10;
 
 	static BoxCollider Box(GameObject go, Vector3 size, Vector3 center = default) {
