@@ -203,7 +203,7 @@ public class InventoryGUI : MonoBehaviour {
 
         if (count > 60) // SEWAJARNYA ga mungkin terjadi, kecuali dari kemaren dikasih begitu.
 		{
-            for (int i = 60; i < count; i++) {
+            for (int i = count - 1; i >= 60; i--) {
                 inventory.RemoveAt(i, ItemCategory.equip);
             }
             Refresh(false);
