@@ -170,7 +170,7 @@ public class InventoryTests : GameTest {
 		Add(ItemCategory.equip, -1, "x01armorc", "x01armorr", "x20armore");
 		Add(ItemCategory.equip, 99, "a10sworde");
 		Add(ItemCategory.equip, 199, "a01swordc");
-		for (int i = 0; i < 10; i++)
+		for (int i = 0; i < 15; i++)
 			Add(ItemCategory.equip, 0, "x20armore", "a10sworde");
 		Equipment[] gear = Im.equipmentData.Select(j => {
 			var e = ScriptableObject.CreateInstance<Equipment>();
@@ -237,6 +237,90 @@ public class InventoryTests : GameTest {
 		Host.Frame();
 		Assert.Equal(60, Im.equipmentData.Count);
 		Assert.Equal("x01glovec +0", Shown(gui.equipTable, 60).Split('|').Last());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void AQuickSlotTakesUpToFiveOfTheInspectedConsumableAndGivesThemBack() {
+		TitleScene.BuildManagers();
+		Gdm.consume.ChangeItem(ConsumeSlot.B, Im.consumeDatabase.GetItem("medred"), 2);
+		var p = MenuScene.Build();
+		InventoryGUI gui = InventoryWindow.Build(p);
+		Add(ItemCategory.consume, 8, "medred");
+		Add(ItemCategory.consume, 3, "apple");
+		Transform table = gui.consumeTable, slots = gui.transform.Find("BringConsume");
+		string Quick() => string.Join("|", new[] { "A", "B" }.Select(q => slots.Find(q)).Select(q => q.Find("icon").GetComponent<UISprite>().spriteName + " " + Text(q, "Label")));
+		Host.Frame();
+		p.menu.ToggleInventory();
+		gui.OpenConsumes();
+		Assert.True(slots.gameObject.activeSelf);
+		Assert.Equal(" |medred 2", Quick());
+		Click(table, 0);
+		slots.Find("A").SendMessage("OnClick");
+		Assert.Equal("medred 5|medred 2", Quick());
+		Assert.Equal("medred 3|apple 3", Shown(table, 2));
+		Assert.Contains("\"amountA\":5,\"amountB\":2,", PlayerPrefs.GetString("consumable"));
+
+		Click(table, 1);
+		slots.Find("A").SendMessage("OnClick");
+		Assert.Equal("apple 3|medred 2", Quick());
+		Assert.Equal("medred 8|", Shown(table, 2));
+		Click(table, 0);
+		slots.Find("B").SendMessage("OnClick");
+		Assert.Equal("apple 3|medred 5", Quick());
+		Assert.Equal("medred 5", Shown(table, 1));
+		Add(ItemCategory.consume, 1, "medred");
+		gui.RefreshConsume();
+		Assert.Equal("medred 6", Shown(table, 1));
+
+		slots.Find("A").SendMessage("OnClick");
+		Assert.Equal("Apple", Text(gui.itemViewer, "name"));
+		Assert.True(gui.itemViewer.Find("Remove").gameObject.activeSelf);
+		gui.RemoveConsumable();
+		Assert.Equal(" |medred 5", Quick());
+		Assert.Equal("medred 6|apple 3", Shown(table, 2));
+		Assert.Contains("\"amountA\":0,\"amountB\":5,", PlayerPrefs.GetString("consumable"));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void InAStageASlotUsesItsItemUnlessHeldEmptyOrJustUsedAndAClearRestocksIt() {
+		TitleScene.BuildManagers();
+		Add(ItemCategory.consume, 7, "apple");
+		Gdm.consume.ChangeItem(ConsumeSlot.A, Im.consumeDatabase.GetItem("apple"), 2);
+		Gdm.consume.ChangeItem(ConsumeSlot.B, Im.consumeDatabase.GetItem("antidote"), 1);
+		var s = new StageScene { waves = new[] { 1 }, perWave = 1 }.Load();
+		Host.RunSeconds(3);
+		while (s.Hero.HaveEnoughMP(4)) { }
+		string mp = s.Text("mp/value");
+		void Use(string slot, string left) {
+			s.Find("GUI mid/Control GUI/BtnConsume" + slot).SendMessage("OnPress", true);
+			Assert.Equal(left, s.Text("GUI mid/Control GUI/BtnConsume" + slot + "/Label"));
+		}
+		s.gm.StartInteraction();
+		Use("A", "2");
+		s.gm.EndInteraction();
+		Assert.Equal(mp, s.Text("mp/value"));
+		Use("A", "1");
+		Assert.Equal(int.Parse(mp.Split('/')[0]) + 30, int.Parse(s.Text("mp/value").Split('/')[0]));
+		Assert.Contains("+30 MP", s.Pops());
+		Use("A", "1");
+		Host.RunSeconds(0.4f);
+		Use("A", "0");
+		Host.RunSeconds(0.5f);
+		Use("A", "0");
+
+		GameObject burn = Host.Prefab("burn");
+		burn.AddComponent<PlayerDebuff>().type = DebuffType.burn;
+		Object.Instantiate(burn, Vector3.zero, Quaternion.identity).GetComponent<PlayerDebuff>().InflictDebuff(s.Hero.transform, 100, 3);
+		Use("B", "0");
+		Host.Frame();
+		Assert.Empty(Object.FindObjectsOfType<PlayerDebuff>());
+
+		s.HitAll(1000);
+		Assert.True(Host.RunUntil(() => s.Find("result/menu").activeSelf || s.Find("result/next").activeSelf));
+		Assert.Contains("\"amountA\":5,\"amountB\":0,", PlayerPrefs.GetString("consumable"));
+		Assert.Contains("\"id\":\"apple\",\"m_name\":\"Apple\",\"amount\":2,", PlayerPrefs.GetString("inventory"));
 		Assert.Empty(Host.Errors);
 	}
 }

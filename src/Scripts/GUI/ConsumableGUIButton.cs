@@ -106,6 +106,7 @@ public class ConsumableGUIButton : MonoBehaviour
 				amt += restockAmt;
 				reduct = restockAmt;
 			}
+			im.consumeDatabase.SetSavedValue(item.id, invItem.amount);
 		}
 		
 		if(amt == 0)
