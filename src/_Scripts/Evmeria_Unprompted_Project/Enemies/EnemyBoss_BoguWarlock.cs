@@ -193,7 +193,7 @@ public class EnemyBoss_BoguWarlock : EnemyAI
         }
 
         GameObject m = Instantiate(projectile, projectileSource.position, transform.rotation);
-        m.GetComponent<BoguWarlockProjectile>().Shoot(transform, status.damage, extraDamage, debuffs, 3f);
+        m.GetComponent<BoguWarlockProjectile>().Shoot(transform, status.damage + extraDamage, 0f, debuffs, 3f);
 
         Invoke("TeleportCheck", 0.5f);
     }

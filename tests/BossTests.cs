@@ -1,0 +1,344 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Job 32: the bosses (EnemyBoss_BogBerserker, EnemyBoss_BoguChieftain, EnemyBoss_BoguWarlock, EnemyBoss_Gigan, BossSummon,
+// EnemyBoss_SoulCollector) in a stage whose one wave is the boss; the host sends the animation events after each trigger.
+public class BossTests : GameTest {
+	static void Event(Component boss, string trigger, params string[] events) {
+		Assert.True(Host.RunUntil(() => boss.GetComponent<Animator>().triggerLog.LastOrDefault() == trigger, 10), string.Join(",", boss.GetComponent<Animator>().triggerLog));
+		foreach (string e in events)
+			boss.SendMessage(e);
+	}
+
+	[Fact]
+	public void TheBerserkerTauntsStrikesLeapsThrowsAndJumpsAwayAtHalfAndQuarterHpUntilItsMinionsDie() {
+		var b = Bosses.Boss<EnemyBoss_BogBerserker>(15);
+		b.groundAttackRef = Bosses.At(b, "ground", 1.5f);
+		b.leapAttackRef = Bosses.At(b, "leap", 11);
+		b.axeBarrageSrc = b.whirlwindSrc = Bosses.At(b, "src", 2);
+		b.slashFx = b.groundAtkFx = b.groundImpact = Bosses.Fx("fx");
+		b.attackRadius = 2;
+		EnemyBomb axe = Bosses.Shot<EnemyBomb>("axe");
+		axe.core = Nodes.Child(axe.gameObject, "core");
+		axe.travelSpeed = 0.5f;
+		axe.explosionRadius = 2;
+		b.throwingAxe = axe.transform;
+		b.whirlwind = Bosses.Projectile();
+		b.minions = new[] { Bosses.Minion() };
+		b.spawnFx = Bosses.Fx("spawnFx").transform;
+		var s = Bosses.Fight(b, false);
+		b = Object.FindObjectOfType<EnemyBoss_BogBerserker>();
+		Transform cam = Camera.main.transform;
+
+		// the intro: the game holds, the camera turns to the boss and back, the boss theme plays
+		Assert.Equal(GAME_STATE.HOLD, s.gm.state);
+		Assert.False(s.gm.pauseBtn.activeSelf);
+		Host.RunSeconds(2);
+		Assert.True(cam.position.z > 2.5f);
+		Assert.Same(s.gm.bossTheme, cam.GetChild(0).GetComponent<AudioSource>().clip);
+		Assert.True(Host.RunUntil(() => s.gm.state == GAME_STATE.PLAYING, 3));
+		Assert.True(cam.position.z < 1);
+		Assert.True(s.gm.pauseBtn.activeSelf);
+		Assert.True(s.gm.bossHpBar.activeSelf);
+
+		Host.RunSeconds(1);
+		Event(b, "taunt", "SkillEnd");
+		int hp = Bosses.Hp(s);
+		Event(b, "attack", "Attack");
+		Assert.InRange(Bosses.Lost(s, ref hp), 9, 11);
+		Assert.True(Bosses.Stunned(s));
+		s.Hero.transform.position = b.transform.position + b.transform.forward * 12;
+		var log = b.GetComponent<Animator>().triggerLog;
+		var seen = new System.Collections.Generic.HashSet<string>();
+		for (int i = 0; i < 24 && seen.Count < 3; i++) {
+			int n = log.Count;
+			b.SendMessage("SkillEnd", 0f);
+			Assert.True(Host.RunUntil(() => log.Count > n, 2));
+			string skill = log.Last();
+			seen.Add(skill);
+			b.SendMessage(skill == "leap" ? "LeapAttack" : skill == "skillA" ? "Throw" : "Whirlwind");
+			Host.RunSeconds(0.7f);
+			Assert.InRange(Bosses.Lost(s, ref hp), skill == "leap" ? 9 : skill == "skillA" ? 14 : 12, skill == "leap" ? 11 : skill == "skillA" ? 16 : 14);
+		}
+		Assert.Equal(new[] { "leap", "skillA", "skillB" }, seen.OrderBy(x => x));
+
+		EnemyHealth health = b.GetComponent<EnemyHealth>();
+		s.HitAll(500);
+		Event(b, "jump", "HighJump");
+		EnemyHealth[] minions = StageScene.Enemies().Where(e => e != health).ToArray();
+		Assert.Equal(new[] { 5, 6, 13, 14, 22 }.Select(i => s.spawner.spawnPos[i].position), minions.Select(m => m.transform.position));
+		Assert.False(b.GetComponent<Collider>().enabled);
+		Host.RunSeconds(3);
+		foreach (EnemyHealth m in minions.Skip(1))
+			m.TakeDamage(s.Hero.transform, 10000, false, 0, false, out bool dead);
+		Assert.DoesNotContain("smash", b.GetComponent<Animator>().triggerLog);
+		minions[0].TakeDamage(s.Hero.transform, 10000, false, 0, false, out bool last);
+		Event(b, "smash", "GroundImpact");
+		Assert.InRange(Bosses.Lost(s, ref hp), 20, 20);
+		Assert.True(b.GetComponent<Collider>().enabled);
+
+		health.TakeDamage(s.Hero.transform, 260, false, 0, false, out bool quarter);
+		Assert.Equal("jump", b.GetComponent<Animator>().triggerLog.Last());
+		health.TakeDamage(s.Hero.transform, 240, false, 0, false, out bool killed);
+		Assert.True(killed);
+		Assert.True(Host.RunUntil(() => s.Find("result/win").activeInHierarchy));
+		Assert.Equal(1, GameDataManager.instance.stat_bossSlain);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void TheChieftainChargesIntoTheHeroOrAWallSummonsGuardsCountersAndRagesAtHalfHp() {
+		var c = Bosses.Boss<EnemyBoss_BoguChieftain>(4, 12);
+		c.meleeCaster = Bosses.At(c, "front", 1);
+		c.projectileCaster = Bosses.At(c, "src", 1.5f);
+		c.projectile = Bosses.Projectile().transform;
+		BoxCollider shield = Nodes.Child<BoxCollider>(c.gameObject, "shield");
+		shield.gameObject.AddComponent<ChieftainShield>();
+		shield.isTrigger = true;
+		shield.enabled = false;
+		shield.center = new Vector3(0, 0, 1);
+		shield.size = new Vector3(2, 2, 1);
+		c.shield = shield;
+		c.chargeFx = Nodes.Child<ParticleSystem>(c.gameObject, "chargeFx");
+		c.bashFx = Nodes.Child<ParticleSystem>(c.gameObject, "bashFx");
+		c.bashFx.gameObject.AddComponent<AudioSource>();
+		c.attackRadius = 2;
+		c.meleeRadius = 3;
+		c.rotSpeed = 10;
+		c.clips = new[] { new AudioClip(), new AudioClip() };
+		c.minions = new[] { Bosses.Minion() };
+		c.spawnFx = Bosses.Fx("spawnFx").transform;
+		var s = Bosses.Fight(c);
+		c = Object.FindObjectOfType<EnemyBoss_BoguChieftain>();
+		EnemyHealth health = c.GetComponent<EnemyHealth>();
+		var log = c.GetComponent<Animator>().triggerLog;
+		int hp = Bosses.Hp(s);
+
+		Event(c, "charge");
+		Event(c, "chargeSucceed", "Summon", "HornPlayEnd", "AttackDone");
+		Assert.InRange(Bosses.Lost(s, ref hp), 19, 21);
+		Assert.True(Bosses.Stunned(s));
+		EnemyHealth minion = StageScene.Enemies().Single(e => e != health);
+		Assert.Contains(minion.transform.position, s.spawner.spawnPos.Skip(1).Take(21).Select(p => p.position));
+		for (int i = 0; i < 3; i++)
+			health.TakeDamage(s.Hero.transform, 100, false, 0, false, out bool dead);
+		Assert.Equal(1, health.hpPercent());
+		Assert.Equal(new[] { "guard", "guard", "counter1" }, log.TakeLast(3));
+		c.SendMessage("AttackDone");
+
+		s.Hero.transform.position = c.transform.position + c.transform.forward * 10;
+		GameObject wall = Bosses.Wall(c.transform.position + c.transform.forward * 4);
+		Event(c, "charge");
+		Event(c, "chargeFailed", "AttackDone");
+		Assert.Equal(0, Bosses.Lost(s, ref hp));
+		Object.Destroy(wall);
+		s.Hero.transform.position = c.transform.position + c.transform.forward * 3;
+		Event(c, "barrage", "Shoot", "Stab");
+		Host.RunSeconds(0.5f);
+		Assert.InRange(Bosses.Lost(s, ref hp), 18, 22);
+
+		health.TakeDamage(s.Hero.transform, 500, false, 0, false, out bool half);
+		Assert.Equal(0.5f, health.hpPercent());
+		s.Hero.transform.position = c.transform.position + c.transform.forward * 10;
+		Bosses.Wall(c.transform.position + c.transform.forward * 4);
+		Event(c, "roar");
+		Assert.True(Host.RunUntil(() => log.Last() == "chargeFailed", 15));
+		Assert.Equal(5, log.Count(t => t == "chargeRage"));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void TheWarlockShootsTeleportsAndChannelsBehindAShieldThatAHitBreaksThenRagesAtHalfHp() {
+		var s = Bosses.Fight(Bosses.Warlock());
+		var w = Object.FindObjectOfType<EnemyBoss_BoguWarlock>();
+		EnemyHealth health = w.GetComponent<EnemyHealth>();
+		s.spawner.minRandom = -10;
+		s.spawner.maxRandom = 10;
+		int hp = Bosses.Hp(s);
+		Assert.True(Host.RunUntil(() => Bosses.Lost(s, ref hp) > 0, 5));
+		Assert.Equal(290, hp);
+		Vector3 at = w.transform.position;
+		Event(w, "teleport", "Teleport", "TeleportDone");
+		Assert.True(Vector3.Distance(at, w.transform.position) >= 6);
+		Event(w, "teleportMid", "TeleportMiddle", "TeleportMiddleDone");
+		Assert.Equal(s.spawner.spawnPos[21].position, w.transform.position);
+		Event(w, "channel");
+		Assert.True(w.shield.activeSelf);
+		Assert.Equal(2, StageScene.Enemies().Length);
+		health.TakeDamage(s.Hero.transform, 150, false, 0, false, out bool dead);
+		Assert.Equal(0.95f, health.hpPercent(), 3);
+		Assert.False(w.shield.activeSelf);
+		Event(w, "break");
+		Event(w, "teleport", "Teleport", "TeleportDone");
+		Assert.Empty(Bosses.Orbs(w));
+
+		health.TakeDamage(s.Hero.transform, 450, false, 0, false, out dead);
+		Assert.Equal(1.5f, w.GetComponent<EnemyStatus>().attackDelay);
+		Event(w, "teleportMid", "TeleportMiddle", "TeleportMiddleDone");
+		Event(w, "channel");
+		Host.RunSeconds(1.4f);
+		Assert.Empty(Bosses.Orbs(w));
+		Event(w, "idle");
+		Assert.Single(Bosses.Orbs(w));
+		Assert.False(w.shield.activeSelf);
+		health.TakeDamage(s.Hero.transform, 250, false, 0, false, out dead);
+		Assert.Equal(1, w.GetComponent<EnemyStatus>().attackDelay);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void TheWarlocksShotCarriesItsOrbsDebuffsAndItsSkillsFollowTheOrbs() {
+		var s = Bosses.Fight(Bosses.Warlock());
+		var w = Object.FindObjectOfType<EnemyBoss_BoguWarlock>();
+		for (int i = 0; i < 5; i++) {
+			Input.Press(KeyCode.Y);
+			Host.Frame();
+		}
+		string[] orbs = Bosses.Orbs(w);
+		Assert.Equal(4, orbs.Length);
+		int none = orbs.Count(o => o.StartsWith("voidOrb"));
+		int hp = Bosses.Hp(s);
+		Assert.True(Host.RunUntil(() => Bosses.Lost(s, ref hp) > 0, 5));
+		Assert.Equal(300 - 10 - 2 * none, hp);
+		Assert.False(Bosses.Stunned(s));
+		PlayerDebuff[] debuffs = Object.FindObjectsOfType<PlayerDebuff>();
+		Assert.Equal(new[] { "flameOrb", "iceOrb" }.Where(o => orbs.Any(n => n.StartsWith(o))), debuffs.Select(d => d.type == DebuffType.burn ? "flameOrb" : "iceOrb"));
+		Assert.Empty(Host.Errors);
+	}
+}
+
+// Boss prefabs as their prefab files hold them, and the stage whose only wave is the boss.
+static class Bosses {
+	public static T Boss<T>(float range = 4, float speed = 0) where T : EnemyAI {
+		GameObject go = StageScene.Enemy<T>(typeof(T).Name, range, speed);
+		EnemyStatus st = go.GetComponent<EnemyStatus>();
+		st.boss = st.clearOnDie = true;
+		return go.GetComponent<T>();
+	}
+
+	public static Transform At(Component parent, string path, float z) {
+		Transform t = Nodes.Child(parent.gameObject, path).transform;
+		t.localPosition = new Vector3(0, 0, z);
+		return t;
+	}
+
+	public static GameObject Fx(string name) => Host.Prefab(name);
+	public static GameObject Minion() => StageScene.Enemy("minion");
+
+	public static T Shot<T>(string name, float radius = 0.5f) where T : Component {
+		GameObject go = Host.Prefab(name);
+		SphereCollider c = go.AddComponent<SphereCollider>();
+		c.isTrigger = true;
+		c.radius = radius;
+		return go.AddComponent<T>();
+	}
+
+	public static GameObject Projectile() {
+		EnemyProjectile p = Shot<EnemyProjectile>("projectile");
+		p.travelSpeed = 20;
+		p.destroyTime = 2;
+		return p.gameObject;
+	}
+
+	public static GameObject Spell(float range, float delay = 0.5f) {
+		MageSpell m = Fx("spell").AddComponent<MageSpell>();
+		m.particle = Fx("burst");
+		m.range = range;
+		m.delay = delay;
+		return m.gameObject;
+	}
+
+	// loads the stage; the boss is spawned and has started (its intro has ended if wait)
+	public static StageScene Fight(EnemyAI boss, bool wait = true) {
+		var s = new StageScene { enemy = boss.gameObject, waves = new[] { 1 }, perWave = 1, stats = StageScene.Stats(1, 10, 1000, 0, 0, 10) }.Load();
+		s.Hero.block = s.Hero.defense = s.Hero.hpRegen = 0;
+		Assert.True(Host.RunUntil(() => StageScene.Enemies().Length > 0));
+		Host.Frame();
+		if (wait)
+			Assert.True(Host.RunUntil(() => s.gm.state == GAME_STATE.PLAYING));
+		return s;
+	}
+
+	public static EnemyBoss_BoguWarlock Warlock() {
+		var w = Boss<EnemyBoss_BoguWarlock>();
+		w.GetComponent<EnemyStatus>().attackDelay = 0.5f;
+		w.rotationSpeed = 10;
+		w.orbParent = Fx("orbs");
+		w.orbParent.AddComponent<FollowObject>();
+		foreach (string orb in new[] { "Orb1", "Orb2", "Orb3", "Orb4" })
+			Nodes.Child(w.orbParent, orb);
+		w.shield = Nodes.Child(w.gameObject, "shield", false);
+		w.magCircle = Nodes.Child<ParticleSystem>(w.gameObject, "circle");
+		w.orbPopFx = Nodes.Child(w.gameObject, "pop");
+		w.skillIndicator = Nodes.Child(w.gameObject, "skill");
+		foreach (string fx in new[] { "Flame", "Ice", "Thunder" }) {
+			Nodes.Child(w.magCircle.gameObject, fx);
+			Nodes.Child<ParticleSystem>(w.orbPopFx, fx);
+			Nodes.Child<ParticleSystem>(w.skillIndicator, fx + "II");
+		}
+		Nodes.Child<ParticleSystem>(w.orbPopFx, "Void");
+		w.shieldBreak = Nodes.Child<ParticleSystem>(w.gameObject, "break");
+		w.energyCharge = Nodes.Child<ParticleSystem>(w.gameObject, "charge");
+		w.orbsPrefab = new[] { Fx("flameOrb"), Fx("iceOrb"), Fx("voidOrb") };
+		w.projectileSource = At(w, "src", 1.5f);
+		BoguWarlockProjectile bolt = Shot<BoguWarlockProjectile>("bolt");
+		bolt.travelSpeed = 20;
+		bolt.destroyTime = 2;
+		bolt.orbPrefab = w.orbsPrefab;
+		bolt.orbPos = Enumerable.Range(0, 4).Select(i => Nodes.Child(bolt.gameObject, "orb" + i).transform).ToArray();
+		bolt.debuffList = new[] { Debuff(DebuffType.burn), Debuff(DebuffType.freeze) };
+		w.projectile = bolt.gameObject;
+		BoxCollider beam = Fx("flame2").AddComponent<BoxCollider>();
+		beam.isTrigger = true;
+		beam.size = new Vector3(30, 8, 30);
+		BoguWarlockLaser laser = beam.gameObject.AddComponent<BoguWarlockLaser>();
+		laser.debuff = bolt.debuffList[0];
+		laser.debuffDuration = 3;
+		w.flame2 = beam.gameObject;
+		w.ice2 = Fx("ice2");
+		BoguWarlockIcicleShower ice = Nodes.Child<BoguWarlockIcicleShower>(w.ice2, "shower");
+		ice.iceDrop = Fx("icicle");
+		ice.iceBurst = w.thunder2 = Spell(2, 0.3f);
+		ice.smoothing = 5;
+		w.minions = new[] { Minion() };
+		w.spawnFx = Fx("spawnFx").transform;
+		w.magicCircleClip = w.gatherOrbClip = w.shieldBreakClip = new AudioClip();
+		return w;
+	}
+
+	static GameObject Debuff(DebuffType type) {
+		GameObject go = Fx(type.ToString());
+		go.AddComponent<PlayerDebuff>().type = type;
+		return go;
+	}
+
+	// the orbs the warlock holds, by prefab name
+	public static string[] Orbs(EnemyBoss_BoguWarlock w) =>
+		Object.FindObjectsOfType<FollowObject>().Single(f => f.name.StartsWith("orbs")).GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("Orb(Clone)")).Select(t => t.name).ToArray();
+
+	public static GameObject Wall(Vector3 at) {
+		GameObject wall = new GameObject("wall");
+		wall.tag = "Wall";
+		wall.layer = 15;
+		wall.transform.position = at;
+		wall.AddComponent<BoxCollider>().size = new Vector3(20, 2, 0.5f);
+		return wall;
+	}
+
+	public static int Hp(StageScene s) => int.Parse(s.Text("hp/value").Split('/')[0]);
+
+	public static int Lost(StageScene s, ref int hp) {
+		int was = hp;
+		hp = Hp(s);
+		return was - hp;
+	}
+
+	// the guard button does nothing while the hero is stunned
+	public static bool Stunned(StageScene s) {
+		int guards = s.Anim.triggerLog.Count(t => t == "guard");
+		StageScene.Button("Btn_GU").Press();
+		StageScene.Button("Btn_GU").Release();
+		return s.Anim.triggerLog.Count(t => t == "guard") == guards;
+	}
+}
