@@ -69,16 +69,16 @@ public class BossTests : GameTest {
 		EnemyHealth[] minions = StageScene.Enemies().Where(e => e != health).ToArray();
 		Assert.Equal(new[] { 5, 6, 13, 14, 22 }.Select(i => s.spawner.spawnPos[i].position), minions.Select(m => m.transform.position));
 		Assert.False(b.GetComponent<Collider>().enabled);
-		Host.RunSeconds(3);
+		Host.RunSeconds(3);		// it runs after the hero while its minions live
 		foreach (EnemyHealth m in minions.Skip(1))
-			m.TakeDamage(s.Hero.transform, 10000, false, 0, false, out bool dead);
+			m.TakeDamage(s.Hero.transform, 10000, false, 0, false, out _);
 		Assert.DoesNotContain("smash", b.GetComponent<Animator>().triggerLog);
-		minions[0].TakeDamage(s.Hero.transform, 10000, false, 0, false, out bool last);
+		minions[0].TakeDamage(s.Hero.transform, 10000, false, 0, false, out _);
 		Event(b, "smash", "GroundImpact");
 		Assert.InRange(Bosses.Lost(s, ref hp), 20, 20);
 		Assert.True(b.GetComponent<Collider>().enabled);
 
-		health.TakeDamage(s.Hero.transform, 260, false, 0, false, out bool quarter);
+		health.TakeDamage(s.Hero.transform, 260, false, 0, false, out _);
 		Assert.Equal("jump", b.GetComponent<Animator>().triggerLog.Last());
 		health.TakeDamage(s.Hero.transform, 240, false, 0, false, out bool killed);
 		Assert.True(killed);
@@ -122,7 +122,7 @@ public class BossTests : GameTest {
 		EnemyHealth minion = StageScene.Enemies().Single(e => e != health);
 		Assert.Contains(minion.transform.position, s.spawner.spawnPos.Skip(1).Take(21).Select(p => p.position));
 		for (int i = 0; i < 3; i++)
-			health.TakeDamage(s.Hero.transform, 100, false, 0, false, out bool dead);
+			health.TakeDamage(s.Hero.transform, 100, false, 0, false, out _);
 		Assert.Equal(1, health.hpPercent());
 		Assert.Equal(new[] { "guard", "guard", "counter1" }, log.TakeLast(3));
 		c.SendMessage("AttackDone");
@@ -138,7 +138,7 @@ public class BossTests : GameTest {
 		Host.RunSeconds(0.5f);
 		Assert.InRange(Bosses.Lost(s, ref hp), 18, 22);
 
-		health.TakeDamage(s.Hero.transform, 500, false, 0, false, out bool half);
+		health.TakeDamage(s.Hero.transform, 500, false, 0, false, out _);
 		Assert.Equal(0.5f, health.hpPercent());
 		s.Hero.transform.position = c.transform.position + c.transform.forward * 10;
 		Bosses.Wall(c.transform.position + c.transform.forward * 4);
@@ -166,14 +166,14 @@ public class BossTests : GameTest {
 		Event(w, "channel");
 		Assert.True(w.shield.activeSelf);
 		Assert.Equal(2, StageScene.Enemies().Length);
-		health.TakeDamage(s.Hero.transform, 150, false, 0, false, out bool dead);
+		health.TakeDamage(s.Hero.transform, 150, false, 0, false, out _);		// the shield takes 10 % of its HP
 		Assert.Equal(0.95f, health.hpPercent(), 3);
 		Assert.False(w.shield.activeSelf);
 		Event(w, "break");
 		Event(w, "teleport", "Teleport", "TeleportDone");
 		Assert.Empty(Bosses.Orbs(w));
 
-		health.TakeDamage(s.Hero.transform, 450, false, 0, false, out dead);
+		health.TakeDamage(s.Hero.transform, 450, false, 0, false, out _);
 		Assert.Equal(1.5f, w.GetComponent<EnemyStatus>().attackDelay);
 		Event(w, "teleportMid", "TeleportMiddle", "TeleportMiddleDone");
 		Event(w, "channel");
@@ -182,7 +182,7 @@ public class BossTests : GameTest {
 		Event(w, "idle");
 		Assert.Single(Bosses.Orbs(w));
 		Assert.False(w.shield.activeSelf);
-		health.TakeDamage(s.Hero.transform, 250, false, 0, false, out dead);
+		health.TakeDamage(s.Hero.transform, 250, false, 0, false, out _);
 		Assert.Equal(1, w.GetComponent<EnemyStatus>().attackDelay);
 		Assert.Empty(Host.Errors);
 	}
@@ -204,6 +204,108 @@ public class BossTests : GameTest {
 		Assert.False(Bosses.Stunned(s));
 		PlayerDebuff[] debuffs = Object.FindObjectsOfType<PlayerDebuff>();
 		Assert.Equal(new[] { "flameOrb", "iceOrb" }.Where(o => orbs.Any(n => n.StartsWith(o))), debuffs.Select(d => d.type == DebuffType.burn ? "flameOrb" : "iceOrb"));
+
+		// every 4th shot it teleports to the middle, where four orbs always make a skill: the laser, the icicles or the thunder
+		Event(w, "teleport", "Teleport", "TeleportDone");
+		Event(w, "teleportMid", "TeleportMiddle", "TeleportMiddleDone");
+		Event(w, "skill");
+		var seen = new System.Collections.Generic.HashSet<string>();
+		for (int i = 0; i < 10 && seen.Count < 3; i++) {
+			var before = Object.FindObjectsOfType<Transform>().ToList();
+			s.Health.HealByAmount(1000);
+			hp = Bosses.Hp(s);
+			w.SendMessage("SelectSpecialAttack");
+			w.SendMessage("ShowIndicator");
+			w.SendMessage("CommenceSpecialAttack");
+			Host.Frame();
+			string skill = Object.FindObjectsOfType<Transform>().Except(before).Select(t => t.name).First(n => n.EndsWith("2(Clone)") || n == "thunder(Clone)");
+			seen.Add(skill);
+			Assert.Equal(4, Bosses.Orbs(w).Length);
+			Host.RunSeconds(1.5f);
+			Assert.True(Bosses.Lost(s, ref hp) >= 10, skill);
+			Assert.True(skill != "flame2(Clone)" || Object.FindObjectsOfType<PlayerDebuff>().Any(d => d.type == DebuffType.burn));
+		}
+		Assert.Equal(3, seen.Count);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void GiganStrikesThenSummonsAndGuardsAtHalfAndQuarterHpUntilFourOfItsUnitsDie() {
+		var g = Bosses.Boss<EnemyBoss_Gigan>();
+		g.boom = Bosses.Spell(5, 0.3f, "boom");
+		g.attackUnit = Bosses.Minion();
+		g.spawnFx = Bosses.Fx("spawnFx");
+		BossSummon summon = g.gameObject.AddComponent<BossSummon>();
+		summon.spawnFx = Bosses.Fx("summonFx").transform;
+		summon.randomSummonedUnit = new[] { Bosses.Minion() };
+		summon.spawnPos = new[] { 1, 23 };
+		var s = Bosses.Fight(g);
+		g = Object.FindObjectOfType<EnemyBoss_Gigan>();
+		EnemyHealth health = g.GetComponent<EnemyHealth>();
+		var log = g.GetComponent<Animator>().triggerLog;
+		int hp = Bosses.Hp(s);
+		Event(g, "attack", "Attack");
+		Host.RunSeconds(0.5f);
+		Assert.Equal(10, Bosses.Lost(s, ref hp));
+
+		void Hit(float dmg) => health.TakeDamage(s.Hero.transform, dmg, false, 0, false, out _);
+		EnemyHealth[] Units() => StageScene.Enemies().Where(e => e != health).ToArray();
+		Hit(500);
+		EnemyHealth[] units = Units();
+		Assert.Equal(new[] { 5, 6, 13, 14, 0, 22 }.Select(i => s.spawner.spawnPos[i].position), units.Select(u => u.transform.position));
+		Hit(100);
+		Assert.Equal(0.5f, health.hpPercent());
+		int attacks = log.Count;
+		Host.RunSeconds(4);
+		Assert.Equal(attacks, log.Count);
+		foreach (EnemyHealth u in units.Skip(3))
+			u.Die();
+		Hit(100);
+		Assert.Equal(0.5f, health.hpPercent());
+		units[0].Die();
+		Assert.Equal("idle", log.Last());
+		Hit(100);
+		Assert.Equal(0.4f, health.hpPercent(), 3);
+		Assert.Equal(2, Units().Length);
+		Hit(150);
+		Assert.Equal(6, Units().Length);
+		Hit(100);
+		Assert.Equal(0.25f, health.hpPercent());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void TheSoulCollectorsScytheHitsTheHeroAndItsThrownScytheComesBackToIt() {
+		var c = Bosses.Boss<EnemyBoss_SoulCollector>();
+		c.caster = Bosses.At(c, "caster", 1.5f);
+		c.weapon = Nodes.Child(c.gameObject, "weapon");
+		BoxCollider scythe = Nodes.Child<BoxCollider>(c.gameObject, "scythe");
+		scythe.gameObject.AddComponent<SoulCollectorScythe>();
+		scythe.isTrigger = true;
+		scythe.center = new Vector3(0, 0, 1.5f);
+		scythe.size = new Vector3(3, 2, 3);
+		c.scythe = scythe;
+		EnemyBoomerang thrown = Bosses.Shot<EnemyBoomerang>("thrownScythe", 3);
+		thrown.travelSpeed = 15;
+		thrown.stationaryTime = 0.5f;
+		thrown.soulScythe = true;
+		c.projectile = thrown.gameObject;
+		var s = Bosses.Fight(c);
+		c = Object.FindObjectOfType<EnemyBoss_SoulCollector>();
+		int hp = Bosses.Hp(s);
+		Event(c, "attack", "Attack");
+		Host.Frame();
+		Assert.InRange(Bosses.Lost(s, ref hp), 9, 11);
+		c.SendMessage("AttackEnd");
+		Assert.False(c.scythe.enabled);
+
+		s.Hero.transform.position = c.transform.position + c.transform.forward * 10;
+		Event(c, "throw", "Throw");
+		Assert.False(c.weapon.activeSelf);
+		Assert.True(Host.RunUntil(() => c.weapon.activeSelf, 5));
+		Assert.True(Bosses.Lost(s, ref hp) >= 9);
+		Host.Frame();
+		Assert.Empty(Object.FindObjectsOfType<EnemyBoomerang>());
 		Assert.Empty(Host.Errors);
 	}
 }
@@ -241,8 +343,8 @@ static class Bosses {
 		return p.gameObject;
 	}
 
-	public static GameObject Spell(float range, float delay = 0.5f) {
-		MageSpell m = Fx("spell").AddComponent<MageSpell>();
+	public static GameObject Spell(float range, float delay = 0.5f, string name = "spell") {
+		MageSpell m = Fx(name).AddComponent<MageSpell>();
 		m.particle = Fx("burst");
 		m.range = range;
 		m.delay = delay;
@@ -299,7 +401,8 @@ static class Bosses {
 		w.ice2 = Fx("ice2");
 		BoguWarlockIcicleShower ice = Nodes.Child<BoguWarlockIcicleShower>(w.ice2, "shower");
 		ice.iceDrop = Fx("icicle");
-		ice.iceBurst = w.thunder2 = Spell(2, 0.3f);
+		ice.iceBurst = Spell(2, 0.3f);
+		w.thunder2 = Spell(2, 0.3f, "thunder");
 		ice.smoothing = 5;
 		w.minions = new[] { Minion() };
 		w.spawnFx = Fx("spawnFx").transform;
