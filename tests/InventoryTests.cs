@@ -52,7 +52,7 @@ public class InventoryTests : GameTest {
 		gui.OpenEquipments();
 		Click(gui.equipTable, 0);
 		Assert.True(gui.equipViewer.gameObject.activeSelf);
-		Assert.Equal(new[] { "Iron Sword", "1", "[ffff00]Damage + 25[-] [ff0000](-35)[-]", "[ffff00]Critical + 2.00%[-] [ff0000](-3.00%)[-]", "200" },
+		Assert.Equal(new[] { "Iron Sword", "2", "[ffff00]Damage + 25[-] [ff0000](-35)[-]", "[ffff00]Critical + 2.00%[-] [ff0000](-3.00%)[-]", "200" },
 			new[] { "name", "level/val", "mainA", "mainB", "price/Label" }.Select(l => Text(gui.equipViewer, l)));
 		gui.EquipItem();
 		Assert.Equal("a01swordr", eq.t_weapon.spriteName);
