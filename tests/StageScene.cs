@@ -284,6 +284,7 @@ public class StageScene {
 		go.layer = 8;
 		Transform t = go.transform;
 		go.AddComponent<CapsuleCollider>();
+		go.AddComponent<Rigidbody>();
 		go.AddComponent<Animator>();
 		go.AddComponent<AudioSource>();
 		SkillDatabase db = go.AddComponent<SkillDatabase>();

@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics (the Unity engine is not available here): plain shapes, no motion.
 // OverlapSphere and Raycast test the active, enabled colliders by distance and bounds and by layer mask;
-// OnTriggerEnter (or OnCollisionEnter when neither collider is a trigger) is sent once when two colliders start to overlap.
+// OnTriggerEnter (or OnCollisionEnter when neither collider is a trigger) is sent once when two colliders start to overlap,
+// as in Unity only when at least one of them has a Rigidbody, and not when both belong to the same one.
 using System;
 using System.Collections.Generic;
 
@@ -234,7 +235,7 @@ namespace UnityEngine {
 					if (a.gameObject == b.gameObject || !Overlap(a, b))
 						continue;
 					Rigidbody ra = a.attachedRigidbody;
-					if (ra != null && ra == b.attachedRigidbody)
+					if (ra == b.attachedRigidbody)
 						continue;
 					now.Add((a, b));
 					if (!touching.Contains((a, b)))

@@ -245,7 +245,7 @@ public class EnemyAI_Biter : EnemyAI {
         if (IsInvoking("AttackEnd"))
         {
             CancelInvoke("AttackEnd");
-            ready = false;
+            AttackEnd();
         }
 
         if (waitForNextAttack < 0.8f)

@@ -105,7 +105,7 @@ public class EnemyProjectile : MonoBehaviour {
         }
         catch { }
 
-		if(hitFx)
+		if(hitFx && !destroyOnCollide)
 			EZ_PoolManager.Spawn(hitFx, transform.position, transform.rotation);
 
 		if(destroyOnCollide)

@@ -189,7 +189,7 @@ public class EnemyAI_Fighter : EnemyAI {
         spinning = false;
         StopCoroutine(Spinning());
         health.SuperArmor(false);
-        canAttack = true;
+        canAttack = false;
         waitForNextAttack = 6f;
     }
 

@@ -107,7 +107,7 @@ public class EnemyAI_GiantMushroom : EnemyAI {
         {
             yield return new WaitForSeconds(status.attackDelay);
 
-            StartCoroutine(AttackSequence());
+            if (manager.state != GAME_STATE.HOLD) StartCoroutine(AttackSequence());
         }
     }
 

@@ -90,7 +90,7 @@ public class EnemyAI_IceDragon : EnemyAI
         while (true)
         {
             yield return new WaitForSeconds(status.attackDelay);
-            StartCoroutine(AttackSequence());
+            if (manager.state != GAME_STATE.HOLD) StartCoroutine(AttackSequence());
         }
     }
     void DestinationReached()
