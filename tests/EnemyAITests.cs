@@ -60,7 +60,7 @@ public class EnemyAITests : GameTest {
 	}
 
 	[Fact]
-	public void ABasicBlowInReachFreezesAndStunsTheHeroButABlockedOneDoesNeither() {
+	public void ABasicBlowInReachFreezesAndStunsTheHeroButABlockedOneNeitherHurtsNorFreezes() {
 		var s = Stage(Make("basic"));
 		EnemyHealth e = Spawned();
 		s.Hero.block = 100;
@@ -250,6 +250,98 @@ public class EnemyAITests : GameTest {
 		Assert.Equal(s.Hero.transform.position, e.transform.position);
 		e.SendMessage("BurrowStrike");
 		Assert.Equal(271, Hp(s));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void WanderersDropFreezingPondsWearBladesHealTheirAlliesAndBlastTheHeroWhenTheyDie() {
+		var s = Stage(Make("dropper"), 3);
+		StageData.BurstSpawn[] burst = s.data.roomData[0].waves[0].burst;
+		burst[1].enemyPrefab = Make("blademail");
+		burst[2].enemyPrefab = Make("wanderer");
+		EnemyHealth dropper = Spawned();
+		EnemyAI_Wanderer blades = Foe(1).GetComponent<EnemyAI_Wanderer>();
+		s.HitAll(500);
+		Assert.True(Host.RunUntil(() => Count("pond") > 0, 5));
+		Assert.True(blades.bladeMail);
+		Assert.True(blades.transform.Find("blades").gameObject.activeSelf);
+		Assert.Equal(new[] { 0.55f, 0.55f, 0.5f }, StageScene.Enemies().Select(e => e.hpPercent()));
+		StepTo(s, Object.FindObjectsOfType<ElementalPond>()[0].transform);
+		Host.Frame();
+		Assert.Equal(4, s.Hero.moveSpeed);
+
+		dropper.Die();
+		StepTo(s, dropper.transform);
+		Host.RunSeconds(2);
+		Assert.InRange(Hp(s), 290, 291);
+		Assert.True(dropper == null);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void AHopperLeapsOntoTheHeroAndItsSmashStunsHim() {
+		var s = Stage(Make("hopper"));
+		EnemyHealth e = Spawned();
+		Assert.True(Triggered(e, "hop", 6));
+		e.SendMessage("Hop");
+		Assert.Equal(1, Count("warning"));
+		Assert.True(Triggered(e, "smash", 2));
+		Assert.Equal(new Vector3(0, 0.01f, 0), e.transform.parent.position);
+		Assert.Equal(0, Count("warning"));
+		Assert.Equal(1, Count("shockwave"));
+		Assert.Equal(290, Hp(s));
+		Assert.False(Acts(s));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void AHuntersThreeArrowsHitTheHeroUpCloseButSilenceHimOnce() {
+		var s = Stage(Make("hunter"));
+		EnemyHealth e = Spawned();
+		Assert.True(Triggered(e, "attack"));
+		e.SendMessage("Attack");
+		Assert.Equal(3, Count("arrow"));
+		Host.RunSeconds(0.5f);
+		Assert.InRange(Hp(s), 270, 271);
+		Assert.Equal(0, Count("arrow"));
+		Assert.Single(Object.FindObjectsOfType<PlayerDebuff>());
+		Assert.False(Acts(s));
+		Assert.Equal("Silenced", s.Pops().Last());
+		Assert.Equal("silence", s.Find("buffs/table").GetComponentInChildren<UISprite>().spriteName);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void AnIceDragonsIceRainFallsAroundTheHeroAndItsBurstsFreezeHimOnce() {
+		var s = Stage(Make("dragon"));
+		EnemyHealth e = Spawned();
+		Assert.True(Triggered(e, "spell"));
+		e.SendMessage("IceRainLaunch");
+		Assert.Equal(1, Count("iceRain"));
+		Host.RunSeconds(2.6f);
+		Assert.Equal(6, Count("spell"));
+		Host.RunSeconds(1);
+		Assert.Equal(0, Count("spell"));
+		Assert.Equal(240, Hp(s));
+		Assert.Single(Object.FindObjectsOfType<PlayerDebuff>());
+		Assert.Equal(4, s.Hero.moveSpeed);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void ALandMineLaysAMineThatBlowsUpUnderTheHero() {
+		var s = Stage(Make("landmine"));
+		EnemyHealth e = Spawned();
+		Assert.True(Triggered(e, "attack"));
+		e.SendMessage("Attack");
+		Transform mine = Object.FindObjectOfType<EnemyProjectile>().transform;
+		Host.RunSeconds(1);
+		Assert.Equal(1, Count("mine"));
+		StepTo(s, mine);
+		Host.Frame();
+		Assert.InRange(Hp(s), 250, 251);
+		Assert.Equal(0, Count("mine"));
+		Assert.False(Acts(s));
 		Assert.Empty(Host.Errors);
 	}
 }

@@ -11,7 +11,7 @@ public class EnemyTests : GameTest {
 	static string Digits(StageScene s) => string.Concat(s.ui.Find("bars").GetComponentsInChildren<DamageHUD>().Last().digit.Select(d => d.sprite2D?.name));
 
 	[Fact]
-	public void AHitLowersHpByDefencePopsItFlashesTheBodyMovesTheHpBarAndTheBerserkThresholdFiresOnce() {
+	public void AHitLowersHpByDefencePopsItFlashesTheBodyMovesTheHpBarKnocksBackUnlessSuperArmouredAndTheThresholdFiresOnce() {
 		var s = Stage(Make("bomber"), 1, 1000, 23);
 		Host.RunSeconds(1.3f);
 		EnemyHealth e = Foe();
@@ -37,15 +37,17 @@ public class EnemyTests : GameTest {
 		Assert.Equal("450", Digits(s));
 		Assert.Equal(4, e.transform.position.z, 3);
 		Assert.Equal(delay / 2, st.attackDelay);
-		s.HitAll(100);
+		e.SendMessage("StartLock");
+		e.TakeDamage(s.Hero.transform, 100, false, 1, false, out dead);
 		Assert.Equal(0.37f, e.hpPercent(), 4);
+		Assert.Equal(4, e.transform.position.z, 3);
 		Assert.Equal(delay / 2, st.attackDelay);
 		Assert.False(dead);
 		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
-	public void ADeathGivesExpAndDropsGoldRubyAndItemsThatTheHeroPicksUpOnce() {
+	public void ADeathGivesExpCountsTheKillAndDropsGoldRubyAndItemsThatTheHeroPicksUpOnce() {
 		var s = Stage(Make("basic"));
 		ItemDropManager.instance.rubyChance = 100;
 		ItemDropManager.instance.loot = new[] { new ItemDropManager.Loot { id = "ironbar", category = ItemCategory.material, chance = 100, amount = 2 } };
@@ -70,6 +72,7 @@ public class EnemyTests : GameTest {
 		Assert.Equal(2, InventoryManager.instance.materialDatabase.GetItem("ironbar").amount);
 		Assert.Equal(new[] { "+" + Gdm.gold + " Gold", "+1 Ruby", "Iron Bar x2" }.OrderBy(p => p), s.Pops().OrderBy(p => p));
 		Assert.True(e == null);
+		Assert.True(Host.RunUntil(() => Gdm.stat_demonSlain == 1, 10));
 		Assert.Empty(Host.Errors);
 	}
 
