@@ -64,13 +64,14 @@ public class AlasterTests : GameTest {
 		HeroSkills.Cast(s, "Btn_EB", "cross", "GrandCross");
 		Host.Frame();
 		Lost(dmg * 1.5f);
+		s.Hero.focus = 70;		// fury's critical rate is 30 + focus: every stomp is critical
 		s.gm.MaxFury();
 		s.gm.TriggerActivation();
 		Assert.Equal("berserk", s.Anim.triggerLog.Last());
 		s.Hero.SendMessage("PowerStomp");
 		Assert.True(s.Hero.furyActivated);
-		Assert.Equal(30, s.Hero.critical);
-		Lost(dmg * 0.6f * 2);		// a critical hit, with fury's critical rate and this seed
+		Assert.Equal(100, s.Hero.critical);
+		Lost(dmg * 0.6f * 2);
 
 		Assert.Equal(1, far.hpPercent());
 		Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { s.Hero.skillA.exp, s.Hero.skillB.exp, s.Hero.skillC.exp, s.Hero.skillD.exp });
