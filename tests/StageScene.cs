@@ -15,7 +15,7 @@ public class StageScene {
 	public string scene = "1-1", hero = "alaster", next = "1-2";
 	public int stageIndex = 1, perWave = 2;
 	public int[] waves = { 2, 1 };			// waves of each room (one room per entry); floors for the endless fortress
-	public bool endless, conversation;		// conversation: GameConversationListener.begin (the dialogue UI and database are the test's part)
+	public bool endless, conversation;		// conversation: GameConversationListener.begin and spawn, with the dialogue UI (the database is the test's part)
 	public StageData.BaseStats stats = Stats(1, 10, 100, 0, 20, 10);
 	public GameObject enemy;				// the wave enemy; Enemy() if none
 	public Action<GameObject> heroHook;
@@ -265,7 +265,9 @@ public class StageScene {
 		GameObject talk = new GameObject("GameConversationListener");
 		talk.SetActive(false);
 		GameConversationListener listener = talk.AddComponent<GameConversationListener>();
-		listener.begin = conversation;
+		listener.begin = listener.spawn = conversation;
+		if (conversation)
+			DialogueScene.Build();
 		listener.LuaFunctions = new[] { "MaxFury" };
 		talk.SetActive(true);
 	}

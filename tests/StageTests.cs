@@ -66,6 +66,27 @@ public class StageTests : GameTest {
 	}
 
 	[Fact]
+	public void TheOpeningConversationHoldsTheStageTillItEndsThenTheWavesComeWithTheirOwnTalk() {
+		TitleScene.BuildManagers();
+		DialogueScene.Write("alaster/1-1/0", DialogueScene.Line(DialogueScene.Edna, "Demons ahead."));
+		DialogueScene.Write("alaster/1-1/1", DialogueScene.Line(DialogueScene.Edna, "Here they come!"));
+		var s = new StageScene { conversation = true }.Load();
+		Host.RunSeconds(3);
+		Assert.Equal(GAME_STATE.HOLD, s.gm.state);
+		Assert.Equal("Demons ahead.", DialogueScene.UI.line.text);
+		Assert.Empty(StageScene.Enemies());
+
+		DialogueScene.Click(3);
+		Assert.Equal("Here they come!", DialogueScene.UI.line.text);
+		Assert.Equal(GAME_STATE.HOLD, s.gm.state);
+		Assert.Equal(2, StageScene.Enemies().Length);
+		DialogueScene.Click(1);
+		Assert.Equal(GAME_STATE.PLAYING, s.gm.state);
+		Assert.False(GameDataManager.instance.conversation.IsConversationRunning());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void AReplayOffersRetryAndTheAdBonusAddsHalfTheGoldAgain() {
 		TitleScene.BuildManagers();
 		Gdm.stageProgress = 5;
