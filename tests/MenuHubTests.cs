@@ -102,6 +102,24 @@ public class MenuHubTests : GameTest {
 		string saved = PlayerPrefs.GetString("inventory");
 		Assert.Contains("\"id\":\"medred\",\"m_name\":\"Red Potion\",\"amount\":5", saved);
 		Assert.DoesNotContain("maxred", saved);
+
+		// what the bag cannot take is refused before the buy window: nothing paid, nothing added; a buy up to the stack goes through
+		InventoryManager im = InventoryManager.instance;
+		im.AddItem("medred", ItemCategory.consume, 90);
+		ShopItem sword = ShopItem(p, "a10sworde", 2000, false);
+		sword.category = ItemCategory.equip;
+		for (int i = 0; i < 60; i++)
+			im.AddItem("x01glovec", ItemCategory.equip, -1);
+		p.gdm.gold = 5000;
+		potion.SendMessage("OnClick");
+		sword.SendMessage("OnClick");
+		Assert.False(m.buyingWindow.activeSelf);
+		Assert.Equal(new[] { "go", "go" }, m.fullInven.triggerLog);
+		Assert.Equal(new[] { 5000, 95, 60 }, new[] { p.gdm.gold, im.consumeDatabase.GetItem("medred").amount, im.equipmentData.Count });
+		potion.amount = 4;
+		potion.SendMessage("OnClick");
+		m.ConfirmBuy();
+		Assert.Equal(new[] { 4850, 99 }, new[] { p.gdm.gold, im.consumeDatabase.GetItem("medred").amount });
 		Assert.Empty(Host.Errors);
 	}
 

@@ -10,6 +10,14 @@ public class ShopItem : MonoBehaviour
 
     void OnClick()
     {
+        // refused before anything is paid, by the same tests InventoryManager.AddItem makes
+        InventoryManager im = InventoryManager.instance;
+        Item item = category == ItemCategory.material ? im.materialDatabase.GetItem(id) : category == ItemCategory.consume ? im.consumeDatabase.GetItem(id) : null;
+        if (item == null ? im.equipmentFull : item.amount + amount > item.stack)
+        {
+            MainMenu.instance.InventoryFull();
+            return;
+        }
         MainMenu.instance.OpenBuyWindow(ItemName(), price, isRuby, this);
     }
 
