@@ -18,6 +18,7 @@ public class BlacksmithTests : GameTest {
 		s.worn[EquipmentType.weapon].SendMessage("OnClick");
 		Assert.Equal(new[] { "100%", "260" }, s.Texts("Upgrade/BtnUpgrade/rate/val", "Upgrade/BtnUpgrade/price/val"));
 		bm.Upgrade();
+		s.hammer.SendMessage("Punch");	// a fourth blow before the anvil hides ends no second upgrade
 		s.Hammer("Iron Sword + 3");
 		Assert.Equal(new[] { "go" }, s.anvil.successLabel.triggerLog);
 		Assert.Equal("+3", s.Text("equip/weapon/label"));
@@ -177,10 +178,16 @@ public class BlacksmithTests : GameTest {
 		InventoryManager im = InventoryManager.instance;
 		Host.Frame();
 		BlacksmithMenu bm = s.Open(p, b => b.OpenDismantle());
+		Input.Press(KeyCode.H);	// no debug key in a release build
+		Host.Frame();
+		Assert.Equal(6, im.equipmentData.Count);
+		s.slots[0].SendMessage("OnClick");
+		Assert.Equal("Iron Sword +0", s.Text("Dismantle/icon/Label"));
 		bm.DismantleAllCommon();
 		Assert.Equal("Dismantle all Common gears?\n([ffff00]240 G[-])", bm.bulkDismantleNotif.transform.Find("Sprite/Label").GetComponent<UILabel>().text);
 		bm.ProceedBulkDismantle();
 		Assert.False(bm.bulkDismantleNotif.activeSelf);
+		Assert.False(s.Active("Dismantle/BtnDismantle"));
 		Assert.Equal(new[] { "a01swordr" }, im.equipmentData.ConvertAll(j => Smithy.Read<Equipment>(j).id));
 		Assert.Equal(new[] { "+0", "" }, new[] { s.Label(s.slots[0]), s.Label(s.slots[1]) });
 		Assert.Equal(4, im.materialDatabase.GetItem("dull_gem").amount);	// +1 gives one gem each

@@ -40,7 +40,13 @@ public class InventoryTests : GameTest {
 		Add(ItemCategory.equip, -1, "x01armorc", "a01swordr");
 		Add(ItemCategory.material, 12, "ironbar");
 		Add(ItemCategory.consume, 4, "medred");
+		var again = new GameObject("InventoryManager");	// the title scene again: its copy shares the item assets and goes
+		again.SetActive(false);
+		InventoryManager copy = again.AddComponent<InventoryManager>();
+		(copy.materialDatabase = again.AddComponent<ItemDatabase>()).database = Im.materialDatabase.database;
+		again.SetActive(true);
 		Host.Frame();
+		Assert.Equal(12, Im.materialDatabase.GetItem("ironbar").amount);
 		p.menu.ToggleInventory();
 		Assert.Equal("Equipments", Text(gui, "Label"));
 		Assert.Equal("a01swordr +0|x01armorc +0|", Shown(gui.equipTable, 3));

@@ -107,7 +107,11 @@ public class RewardTests : GameTest {
 		Assert.Equal(500, Gdm.gold);
 		Assert.Equal(1, PlayerPrefs.GetInt("LastReward"));
 
-		Input.Press(KeyCode.F7);	// the debug key: a day later
+		Input.Press(KeyCode.F7);	// the debug keys (a day later, a reset) do nothing in a release build
+		Input.Press(KeyCode.F8);
+		Host.RunSeconds(0.1f);
+		Assert.False(login.claimButton.isEnabled);
+		DailyRewards.instance.now = DailyRewards.instance.now.AddDays(1);	// a day later
 		Host.RunSeconds(0.1f);
 		Assert.True(login.claimButton.isEnabled);
 		login.ClaimPrize();

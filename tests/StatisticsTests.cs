@@ -42,7 +42,7 @@ public class StatisticsTests : GameTest {
 		Host.RunSeconds(1f, 1f);
 		StatisticsManager screen = Screen();
 		Host.Frame(0.5f);
-		Assert.Equal(new[] { "01:02:06", "12", "01", "1,500", "200", "30", "10", "01", "01", "01", "01", "01", "01", "01" }, Shown(screen));
+		Assert.Equal(new[] { "01:02:06", "12", "1", "1,500", "200", "30", "10", "1", "1", "1", "1", "1", "1", "1" }, Shown(screen));
 
 		// the counters are in the save: the next launch shows them, and a refresh shows new ones
 		Host.Reset();

@@ -80,9 +80,9 @@ public class StatusWindowTests : GameTest {
 		Assert.Equal("5.00%[00ff00](+5.00%)[-]", Text(w, "Details/Critical/val"));
 
 		w.AddINT();
-		Assert.Equal("[00ff00]12[00ff00](+27)[-]", Text(w, "Details/Damage/val"));
+		Assert.Equal("[00ff00]12[00ff00](+30)[-]", Text(w, "Details/Damage/val"));
 		w.AddSTR();
-		Assert.Equal("[00ff00]12[00ff00](+27)[-]", Text(w, "Details/Damage/val"));
+		Assert.Equal("[00ff00]12[00ff00](+30)[-]", Text(w, "Details/Damage/val"));
 		w.AddVIT();
 		Assert.Equal("15", Text(w, "Main/vit/val"));
 		Assert.Equal("SP : 0", Text(w, "Main/SP"));

@@ -43,6 +43,11 @@ namespace UnityEngine {
 	public static class Debug {
 		public static bool printLogs = true;
 
+		// a release build, as the game ships
+		public static bool isDebugBuild {
+			get { return false; }
+		}
+
 		public static void Log(object message) {
 			if (printLogs)
 				Console.WriteLine(message);

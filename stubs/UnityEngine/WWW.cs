@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine {
 
-	public class WWW : CustomYieldInstruction {
+	public class WWW : CustomYieldInstruction, IDisposable {
 		static HttpClient client;
 		volatile bool done;
 		string m_text = "", m_error;
@@ -41,5 +41,6 @@ namespace UnityEngine {
 		public byte[] bytes { get { return done ? m_bytes : new byte[0]; } }
 		public string error { get { return done ? m_error : null; } }
 		public override bool keepWaiting { get { return !done; } }
+		public void Dispose() { }	// the response was released when the fetch ended
 	}
 }

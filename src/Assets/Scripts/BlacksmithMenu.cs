@@ -127,7 +127,7 @@ public class BlacksmithMenu : MonoBehaviour
     // runtime
     void Update()
     {
-		if (Input.GetKeyDown (KeyCode.H)) {
+		if (Debug.isDebugBuild && Input.GetKeyDown (KeyCode.H)) {
 			ProceedBulkDismantle ();
 		}
     }
@@ -553,7 +553,7 @@ public class BlacksmithMenu : MonoBehaviour
 
                 btnAppraise.gameObject.SetActive(false);
                 cost = e.sellPrice * GetUpgradeCostModifier(e.enhanceLevel) / 100;
-                price.text = string.Format("{0:0,0}", cost);
+                price.text = string.Format("{0:#,0}", cost);
 
                 if (e.enhanceLevel >= maxUpgradeLevel)
                 {
@@ -1071,7 +1071,7 @@ public class BlacksmithMenu : MonoBehaviour
         {
             price_appraise.text = "[00ff00]";
         }
-        price_appraise.text += string.Format("{0:0,0}", cost);
+        price_appraise.text += string.Format("{0:#,0}", cost);
         if (lockCount > 0)
         {
             price_appraise.text += "[-]";
@@ -1113,6 +1113,8 @@ public class BlacksmithMenu : MonoBehaviour
         {
             case Rarity.common:
                 lockIcons[0].transform.gameObject.SetActive(false);
+                lockIcons[1].transform.gameObject.SetActive(false);
+                lockIcons[2].transform.gameObject.SetActive(false);
                 subB.gameObject.SetActive(false);
                 subC.gameObject.SetActive(false);
                 btnLock_subA.transform.parent.gameObject.SetActive(false);
@@ -1121,6 +1123,7 @@ public class BlacksmithMenu : MonoBehaviour
                 break;
             case Rarity.rare:
                 subC.gameObject.SetActive(false);
+                lockIcons[2].transform.gameObject.SetActive(false);
                 btnLock_subC.transform.parent.gameObject.SetActive(false);
                 maxLock = 1;
                 break;
@@ -1162,7 +1165,7 @@ public class BlacksmithMenu : MonoBehaviour
         }
 
         cost = e.sellPrice / 2;
-        d_price.text = string.Format("{0:0,0}", cost);
+        d_price.text = string.Format("{0:#,0}", cost);
 
         d_icon.spriteName = e.id;
         d_nameL.text = e.m_name + " +" + e.enhanceLevel;
@@ -1250,7 +1253,7 @@ public class BlacksmithMenu : MonoBehaviour
 
     public void Dismantle()
     {
-		if (selected.rarity == Rarity.epic || selected.enhanceLevel >= 5)
+		if (eq[selectedIndex].rarity == Rarity.epic || eq[selectedIndex].enhanceLevel >= 5)
 		{
 			DismantlePrompt();
 		}
@@ -1351,7 +1354,7 @@ public class BlacksmithMenu : MonoBehaviour
 				PriceSum += e.sellPrice / 2;
 			}
 		}
-		string finalFig = string.Format("{0:0,0}", PriceSum);
+		string finalFig = string.Format("{0:#,0}", PriceSum);
 		if (PriceSum > 0) 
 		{
 			bulkDismantleNotif.SetActive (true);
@@ -1433,6 +1436,7 @@ public class BlacksmithMenu : MonoBehaviour
 		GetItemNotification.instance.Show (false);
 
 		InspectDismantleNull ();
+		btnDismantle.gameObject.SetActive (false);
 	}
 
 	public void CancelBulkDismantle()
@@ -1818,7 +1822,7 @@ public class BlacksmithMenu : MonoBehaviour
         c_mainA.text = inventoryReference.OptionLabel(e.mainOption1.option, e.mainOption1.value);
         c_mainB.text = inventoryReference.OptionLabel(e.mainOption2.option, e.mainOption2.value);
 
-        c_price.text = string.Format("{0:0,0}", cost);
+        c_price.text = string.Format("{0:#,0}", cost);
 		
 
 		c_setA.text = string.Empty;
@@ -1916,7 +1920,7 @@ public class BlacksmithMenu : MonoBehaviour
 		c_mainA.text = string.Empty;
 		c_mainB.text = string.Empty;
 		
-		c_price.text = string.Format("{0:0,0}", cost);
+		c_price.text = string.Format("{0:#,0}", cost);
 		
 		c_setA.text = e.description;
 		c_setB.text = string.Empty;

@@ -695,13 +695,13 @@ public class GameManager : MonoBehaviour {
 	void UpdateExp(int val){
 		if(val == pexp) return;
 		pexp = val;
-		m_exp.text = string.Format("{0:0,0}", val);
+		m_exp.text = string.Format("{0:#,0}", val);
 		countAudio.Play();
 	}
 	void UpdateGold(int val){
 		if(val == pgold) return;
 		pgold = val;
-		m_gold.text = string.Format("{0:0,0}", val);
+		m_gold.text = string.Format("{0:#,0}", val);
 		countAudio.Play();
 	}
 
@@ -714,8 +714,8 @@ public class GameManager : MonoBehaviour {
 		TimeSpan inSec = TimeSpan.FromSeconds(clearTime);
 		m_time.text = string.Format("{0:D2}:{1:D2}", inSec.Minutes, inSec.Seconds);
 		m_kill.text = killCount.ToString();
-		m_exp.text = string.Format("{0:0,0}", (int)expEarned);
-		m_gold.text = string.Format("{0:0,0}", goldEarned);
+		m_exp.text = string.Format("{0:#,0}", (int)expEarned);
+		m_gold.text = string.Format("{0:#,0}", goldEarned);
 		ShowBonusGold();
 		SaveCombatData();
 		if(RoomManager.instance.isTutorial){

@@ -28,9 +28,12 @@ public class MessageBoard : MonoBehaviour {
 		info = myWWW.text;
 		
 		try{
+			if(!string.IsNullOrEmpty(myWWW.error))
+				throw new System.Exception(myWWW.error);
 			label.text = info;
 		}catch{
 			label.text = "can't access server";
 		}
+		myWWW.Dispose();
 	}
 }

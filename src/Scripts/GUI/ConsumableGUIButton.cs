@@ -117,10 +117,10 @@ public class ConsumableGUIButton : MonoBehaviour
 			con.AddItem(slot, reduct);
 		}
 		
-		if(invItem.amount <= 0)
+		if(invItem != null && invItem.amount <= 0)
 		{
 			menu.inventory.DeleteByFoundId(ItemCategory.consume);
-		}else
+		}else if(invItem != null)
 		{
 			menu.inventory.ChangeFoundConsumableData(invItem.GetJsonData());
 		}

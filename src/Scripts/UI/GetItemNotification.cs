@@ -44,6 +44,7 @@ public class GetItemNotification : MonoBehaviour {
         {
             if (!done)
                 return;
+            done= false;
 
             if (prizebox) 
             {

@@ -74,7 +74,7 @@ public class GetItemPrefab : MonoBehaviour
     {
         if (name.ToLower () == "gold") 
         {
-            return string.Format ("{0:0,0}", amount);
+            return string.Format ("{0:#,0}", amount);
         } 
         return name + " x" + amount;
     }

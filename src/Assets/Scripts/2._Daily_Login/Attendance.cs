@@ -59,12 +59,12 @@ public class Attendance : MonoBehaviour
             textTimeDue.text = "can't connect to server";
         }
 
-        if (Input.GetKeyDown(KeyCode.F7))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.F7))
         {
             OnAdvanceDayClick();
         }
 
-        if (Input.GetKeyDown(KeyCode.F8))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.F8))
         {
             OnResetClick();
         }

@@ -599,6 +599,8 @@ public class MainMenu : MonoBehaviour
 
     public void OpenWorldMap()
     {
+        if (isSkillOpen)
+            ToggleSkillWindow();
         if (isStatusOpen)
             ToggleStatusWindow();
         if (isInventoryOpen)
@@ -775,8 +777,8 @@ public class MainMenu : MonoBehaviour
         gdm = GameDataManager.instance;
         tempGold = gdm.GetGold();
         tempRuby = gdm.GetRuby();
-        goldLabel.text = string.Format("{0:0,0}", tempGold);
-        rubyLabel.text = string.Format("{0:0,0}", tempRuby);
+        goldLabel.text = string.Format("{0:#,0}", tempGold);
+        rubyLabel.text = string.Format("{0:#,0}", tempRuby);
 
         string player;
 
@@ -940,7 +942,7 @@ public class MainMenu : MonoBehaviour
 
     void UpdateGoldLabel(int val)
     {
-        goldLabel.text = string.Format("{0:0,0}", val);
+        goldLabel.text = string.Format("{0:#,0}", val);
     }
 
     void AnimateRuby(int from, int to)
@@ -954,7 +956,7 @@ public class MainMenu : MonoBehaviour
 
     void UpdateRubyLabel(int val)
     {
-        rubyLabel.text = string.Format("{0:0,0}", val);
+        rubyLabel.text = string.Format("{0:#,0}", val);
     }
 
     public bool LevelRequirementPassed(int eqLevel, bool notify)
@@ -1102,7 +1104,7 @@ public class MainMenu : MonoBehaviour
         if (isRuby)
             priceString = itemPrice.ToString();
         else
-            priceString = string.Format("{0:0,0}", itemPrice);
+            priceString = string.Format("{0:#,0}", itemPrice);
 
         string textcolker = isRuby ? "[ff0055]" : "[ffff00]";
         string textcurrency = isRuby ? " Ruby[-]?" : " Golds[-]?";

@@ -40,6 +40,7 @@ public class VersionChecker : MonoBehaviour
         }
 
         info = myWWW.text;
+        myWWW.Dispose();
         try
         {
             ParseText();

@@ -34,6 +34,7 @@ public class InventoryManager : MonoBehaviour {
 		else
 		{
 			Destroy(this.gameObject);
+			return;
 		}
 		if (equipDatabase) {
 			equipDatabase.Init (equipmentSheet);

@@ -23,7 +23,7 @@ public class InventorySeller : MonoBehaviour {
 	{
 		totalPrice = sellPrice * amount;
 		amountLabel.text = amount.ToString ();
-		moneyLabel.text = string.Format ("{0:0,0}", totalPrice);
+		moneyLabel.text = string.Format ("{0:#,0}", totalPrice);
 	}
 
 	public void Min ()

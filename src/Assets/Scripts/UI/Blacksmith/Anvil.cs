@@ -51,7 +51,7 @@ public class Anvil : MonoBehaviour {
 		spark.Play();
 
 		count++;
-		if(count >= threshold)
+		if(count == threshold)
 		{
 			StartCoroutine(Sequence());
 		}

@@ -451,7 +451,7 @@ public class InventoryGUI : MonoBehaviour {
                     socketIconB.spriteName = string.Empty;
                 }
 
-                price.text = string.Format("{0:0,0}", inspectE.sellPrice);
+                price.text = string.Format("{0:#,0}", inspectE.sellPrice);
                 inspectedPrice = inspectE.sellPrice;
                 inspectedAmount = 1;
                 break;
@@ -494,7 +494,7 @@ public class InventoryGUI : MonoBehaviour {
                 itemIcon.spriteName = inspectI.id;
                 itemName.text = inspectI.m_name;
                 itemDesc.text = inspectI.description;
-                itemPrice.text = string.Format("{0:0,0}", inspectI.sellPrice);
+                itemPrice.text = string.Format("{0:#,0}", inspectI.sellPrice);
                 
                 if(inspectI.amount <= 0)
                     itemSellBtn.SetActive(false);
@@ -548,7 +548,7 @@ public class InventoryGUI : MonoBehaviour {
                 itemIcon.spriteName = inspectI.id;
                 itemName.text = inspectI.m_name;
                 itemDesc.text = inspectI.description;
-                itemPrice.text = string.Format("{0:0,0}", inspectI.sellPrice);
+                itemPrice.text = string.Format("{0:#,0}", inspectI.sellPrice);
 
                 if (inspectI.amount <= 0)
                     itemSellBtn.SetActive(false);
@@ -615,7 +615,7 @@ public class InventoryGUI : MonoBehaviour {
         itemIcon.spriteName = e.id;
         itemName.text = e.m_name;
         itemDesc.text = e.description;
-        itemPrice.text = string.Format("{0:0,0}", e.sellPrice);
+        itemPrice.text = string.Format("{0:#,0}", e.sellPrice);
     }
 
     public void RemoveConsumable() {
@@ -1111,7 +1111,7 @@ public class InventoryGUI : MonoBehaviour {
                 priceSum += e.sellPrice;
             }
         }
-        string prc = string.Format("{0:0,0}", priceSum);
+        string prc = string.Format("{0:#,0}", priceSum);
         
         if (priceSum > 0) {
             bulkSellWarning.SetActive(true);

@@ -254,8 +254,8 @@ public class PlayerStatusWindow : MonoBehaviour {
 			//exp
 			float expRequired = gdm.expTable.table[player.level - 1].nextLevelExp;
 			exp.value = (float)player.exp/(float)expRequired;
-			string a = string.Format("{0:0,0}",player.exp);
-			string b = string.Format("{0:0,0}", expRequired);
+			string a = string.Format("{0:#,0}",player.exp);
+			string b = string.Format("{0:#,0}", expRequired);
 			expDetail.text = a + "/" + b;
 		}else{
 			//if lvl = max lvl show full
@@ -797,7 +797,7 @@ public class PlayerStatusWindow : MonoBehaviour {
 			dmg = player.damage + (player.Patk() * (tempStr - STR - eq_STR));
 			damage.text = "[00ff00]" + Mathf.FloorToInt(dmg);
 			if(eq_dmg > 0) {
-				damage.text += a + Mathf.FloorToInt(eq_dmg) + b;
+				damage.text += a + Mathf.FloorToInt(eq_dmg+p_dmg) + b;
 			}
 		}
 		
@@ -871,7 +871,7 @@ public class PlayerStatusWindow : MonoBehaviour {
 			dmg = player.damage + (player.Matk() * (tempInt - INT - eq_INT));
 			damage.text = "[00ff00]" + Mathf.FloorToInt(dmg);
 			if(eq_dmg > 0) {
-				damage.text += a + Mathf.FloorToInt(eq_dmg) + b;
+				damage.text += a + Mathf.FloorToInt(eq_dmg+p_dmg) + b;
 			}
 		}
 		
@@ -1045,8 +1045,8 @@ public class PlayerStatusWindow : MonoBehaviour {
 		showCombined = false;
 		Init();
 		
-		//Set SP remain notif active
-		SetSPNotif(true);
+		//Set SP remain notif
+		SetSPNotif(SP != 0);
 	}
 	
 	public void OpenStatus() {

@@ -1198,6 +1198,7 @@ public class MenuSkill : MonoBehaviour {
 
     public void ResetPassives()
     {
+        trainButton.SetActive(true);
         switch (skill)
         {
             case MenuSkillList.Als_A :
@@ -1251,7 +1252,6 @@ public class MenuSkill : MonoBehaviour {
             default :
                 break;
         }
-        trainButton.SetActive(true);
         chardata.SaveAll();
     }
 }
