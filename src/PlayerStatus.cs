@@ -423,7 +423,7 @@ public class PlayerStatus : MonoBehaviour {
 	}
 
 	void UpdateEXPBar(){
-		float val = currentExp / maxExp;
+		float val = level < maxLevel ? currentExp / maxExp : 1;
 		if (expBar) {
 			expBar.value = val;
 		}

@@ -258,11 +258,20 @@ public class LouisaSoulTests : GameTest {
 		Host.RunSeconds(0.25f);
 		Near(1.5f * dmg, Taken());
 		Assert.Equal(6, soul.soulAmount);
+		Object.FindObjectOfType<SoulSoulSnatch>().SendMessage("SkillEnd");
 		Host.RunSeconds(3);
 		Tap("Btn_SS");
 		s.Hero.SendMessage("SoulSnatch");
+		SoulSoulSnatch snatch = Object.FindObjectOfType<SoulSoulSnatch>();
+		snatch.timeBreak = true;
+		snatch.duration = 9;
 		Host.RunSeconds(0.25f);
 		Near(3 * dmg, Taken());
+		// the skill ends while its time break is on: time goes back to normal
+		Assert.Equal(0.1f, Time.timeScale);
+		snatch.SendMessage("SkillEnd");
+		Assert.Equal(s.gm.baseTimeScale, Time.timeScale);
+		Host.RunSeconds(0.25f);
 
 		// each 0.3 s held takes a soul and the skill's MP for a soul level (+10% damage); with none left it lets go
 		soul.soulAmount = 2;

@@ -57,7 +57,7 @@ public class PlayerSword : MonoBehaviour
 
 			float damage = Random.Range(0.95f * status.damage, 1.05f * status.damage);
 			float rand = Random.Range(0,100);
-			bool crit = rand <= status.critical ? true : false;
+			bool crit = rand < status.critical ? true : false;
 
 			if(isFinalAtk){
 				hitting = true;
@@ -129,7 +129,7 @@ public class PlayerSword : MonoBehaviour
 
 			if(hitFx && !isFinalAtk)
 			EZ_Pooling.EZ_PoolManager.Spawn(hitFx, target.position+Vector3.up*3f, hitFx.transform.rotation);
-			}catch{}
+			}catch(System.Exception e){ Debug.LogException(e); }
 		}
 	}
 }

@@ -14,7 +14,7 @@ public class GameUtility {
     {
         List<Transform> hit = new List<Transform>();
         float finDmg = Random.Range(0.95f * damage, 1.05f * damage);
-        bool critHit = Random.Range(0, 100) <= critical;
+        bool critHit = Random.Range(0, 100) < critical;
         foreach (Collider c in Physics.OverlapSphere(pos, radius, 1 << LayerMask.NameToLayer("Enemy") | 1 << LayerMask.NameToLayer("Chest")))
         {
             if (c.CompareTag("Enemy"))

@@ -68,7 +68,7 @@ public class SoulSoulEruption : MonoBehaviour
         {
             float finDmg = Random.Range(0.95f * damage, 1.05f * damage);
             float critRdm = Random.Range(0, 100);
-            bool critHit = critRdm <= critical ? true : false;
+            bool critHit = critRdm < critical ? true : false;
 
             Collider[] victims = Physics.OverlapSphere(transform.position, radius, layerMask);
 
@@ -115,7 +115,7 @@ public class SoulSoulEruption : MonoBehaviour
 
         float finDmg2 = Random.Range(0.95f * damage, 1.05f * damage);
         float critRdm2 = Random.Range(0, 100);
-        bool critHit2 = critRdm2 <= critical ? true : false;
+        bool critHit2 = critRdm2 < critical ? true : false;
 
         Collider[] victims2 = Physics.OverlapSphere(transform.position, finalRadius, layerMask);
 

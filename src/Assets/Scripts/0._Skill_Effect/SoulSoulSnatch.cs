@@ -53,7 +53,7 @@ public class SoulSoulSnatch : MonoBehaviour
         {
             float finalDmg = Random.Range(0.95f * damage, 1.05f * damage);
             float critRdm = Random.Range(0, 100);
-            bool crit = critRdm <= critical ? true : false;
+            bool crit = critRdm < critical ? true : false;
 
             try
             {
@@ -105,9 +105,9 @@ public class SoulSoulSnatch : MonoBehaviour
                     manager.SetTimeScale(0.1f, true);
                 }
             }
-            catch
+            catch (System.Exception e)
             {
-
+                Debug.LogException(e);
             }
         }
     }
@@ -124,6 +124,11 @@ public class SoulSoulSnatch : MonoBehaviour
 
     public void SkillEnd()
     {
+        if (timeBreak && hitting)
+        {
+            manager.SetTimeScale(manager.baseTimeScale, true);
+        }
+
         Destroy(gameObject);
     }
 }

@@ -93,7 +93,7 @@ public class SoulViolentReap : MonoBehaviour
         {
             float finDmg = Random.Range(0.95f * damage, 1.05f * damage);
             float critRdm = Random.Range(0, 100);
-            bool critHit = critRdm <= critical ? true : false;
+            bool critHit = critRdm < critical ? true : false;
 
             Collider[] victims = Physics.OverlapSphere(transform.position, radius, layerMask);
 

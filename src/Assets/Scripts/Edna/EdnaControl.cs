@@ -67,6 +67,7 @@ public class EdnaControl : CharacterControl
         if (!PlayerPrefs.HasKey("autotarget"))
         {
             PlayerPrefs.SetInt("autotarget", 1);
+            autoTarget = true;
         }                
         else
         {
@@ -775,7 +776,7 @@ public class EdnaControl : CharacterControl
 
         //Get critical status
         float critRoll = Random.Range(0, 100);
-        bool critical = critRoll <= status.critical ? true : false;
+        bool critical = critRoll < status.critical ? true : false;
 
         //Get projectile modifier
         float knockback = normal ? 1 : 2.5f;
@@ -852,7 +853,7 @@ public class EdnaControl : CharacterControl
 
         //Add Burst Damage
         dmg += dmg * status.burst / 100f;
-        bool crit = Random.Range(0, 100) <= status.critical ? true : false;
+        bool crit = Random.Range(0, 100) < status.critical ? true : false;
 
         float knockback = new float();
         float speed = new float();

@@ -36,7 +36,7 @@ public class EdnaFlamePillar : MonoBehaviour
         {
             finDmg = Random.Range(0.95f * damage, 1.05f * damage);
             critRdm = Random.Range(0, 100);
-            critHit = critRdm <= critical ? true : false;
+            critHit = critRdm < critical ? true : false;
 
             Collider[] victims = Physics.OverlapSphere(transform.position, radius, layermask);
 
@@ -63,7 +63,7 @@ public class EdnaFlamePillar : MonoBehaviour
 
         finDmg = Random.Range(0.95f * damage, 1.05f * damage);
         critRdm = Random.Range(0, 100);
-        critHit = critRdm <= critical ? true : false;
+        critHit = critRdm < critical ? true : false;
 
         Collider[] survivors = Physics.OverlapSphere(transform.position, radius, layermask);
 

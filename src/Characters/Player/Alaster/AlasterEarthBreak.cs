@@ -34,7 +34,7 @@ public class AlasterEarthBreak : MonoBehaviour
         bool dead;
         float finalDmg = UnityEngine.Random.Range(0.95f * damage, 1.05f * damage);
         float random = UnityEngine.Random.Range(0, 100);
-        bool critHit = random <= critical ? true : false;
+        bool critHit = random < critical ? true : false;
         try
         {
             Transform temp = other.transform;
@@ -57,6 +57,6 @@ public class AlasterEarthBreak : MonoBehaviour
             if (hitFx)
                 Instantiate(hitFx, new Vector3(temp.position.x, transform.position.y, temp.position.z), hitFx.transform.rotation);
         }
-        catch { }
+        catch (Exception e) { Debug.LogException(e); }
     }
 }

@@ -41,7 +41,7 @@ public class AlasterGroundSlam : MonoBehaviour
     {
         float finDmg = UnityEngine.Random.Range(0.95f * damage, 1.05f * damage);
         float critRdm = UnityEngine.Random.Range(0, 100);
-        bool critHit = critRdm <= critical ? true : false;
+        bool critHit = critRdm < critical ? true : false;
 
         Collider[] victims = Physics.OverlapSphere(transform.position, 5.5f, layerMask);
         foreach (Collider c in victims)

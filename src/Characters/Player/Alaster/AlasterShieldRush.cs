@@ -42,7 +42,7 @@ public class AlasterShieldRush : MonoBehaviour
 
         float finalDmg = UnityEngine.Random.Range(0.95f * damage, 1.05f * damage);
         float random = UnityEngine.Random.Range(0, 100);
-        bool critHit = random <= critical ? true : false;
+        bool critHit = random < critical ? true : false;
 
         if (temp.CompareTag("Enemy"))
         {

@@ -116,6 +116,7 @@ public class SoulControl : CharacterControl {
     if(!PlayerPrefs.HasKey("autotarget")){
 
       PlayerPrefs.SetInt("autotarget", 1);
+      autoTarget = true;
 
     }else{
 
@@ -252,7 +253,7 @@ public class SoulControl : CharacterControl {
 
       chargetimer = 0;
 
-      if(CanUseSoul(1) && status.HaveEnoughMP(2)){
+      if((status.furyActivated || soulAmount >= 1) && status.HaveEnoughMP(2) && CanUseSoul(1)){
 
         vreapSoulLevel++;
 
@@ -753,6 +754,9 @@ public class SoulControl : CharacterControl {
   }
 
   void BtnViolentReapReleased(VCButtonBase btn){
+
+    if(!isVreapCharging)
+      return;
 
     health.StunResOn(false);
 

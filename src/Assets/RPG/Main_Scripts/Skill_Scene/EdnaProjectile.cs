@@ -40,7 +40,7 @@ public class EdnaProjectile : MonoBehaviour
 
     private void Start()
     {
-        Destroy(gameObject, 2);
+        Destroy(gameObject, 2 + delay);
     }
 
     private void Update()

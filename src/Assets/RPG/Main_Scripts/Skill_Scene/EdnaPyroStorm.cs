@@ -31,7 +31,7 @@ public class EdnaPyroStorm : MonoBehaviour
         {
             float finDmg = Random.Range(0.95f * damage, 1.05f * damage);
             float critRdm = Random.Range(0, 100);
-            bool critHit = (critRdm <= critical) ? true : false;
+            bool critHit = (critRdm < critical) ? true : false;
 
             Collider[] victims = Physics.OverlapSphere(transform.position, 8, layerMask);
             foreach (Collider h in victims)
@@ -60,7 +60,7 @@ public class EdnaPyroStorm : MonoBehaviour
 
         float finDmgBig = Random.Range(0.95f * damage, 1.05f * damage);
         float critRdmBig = Random.Range(0, 100);
-        bool critHitBig = (critRdmBig <= critical) ? true : false;
+        bool critHitBig = (critRdmBig < critical) ? true : false;
 
         Collider[] victimsBig = Physics.OverlapSphere(transform.position, 10, layerMask);
         foreach (Collider h in victimsBig)

@@ -18,7 +18,7 @@ public class EdnaPyroWave : MonoBehaviour
     {
         float finDmg = Random.Range(0.95f * damage, 1.05f * damage);
         float critRdm = Random.Range(0, 100);
-        bool critHit = (critRdm <= critical) ? true : false;
+        bool critHit = (critRdm < critical) ? true : false;
 
         try
         {
@@ -46,9 +46,9 @@ public class EdnaPyroWave : MonoBehaviour
                 other.transform.GetComponent<TreasureChest>().Open();
             }
         }
-        catch
+        catch (System.Exception e)
         {
-
+            Debug.LogException(e);
         }
     }
 

@@ -380,7 +380,7 @@ public class GearChanger : MonoBehaviour
         else
         {
             ednaScarf.SetActive(false);
-            db[1].enabled = true;
+            db[1].enabled = false;
         }
     }
 

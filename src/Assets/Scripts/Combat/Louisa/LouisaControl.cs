@@ -81,6 +81,7 @@ public class LouisaControl : CharacterControl
         if (!PlayerPrefs.HasKey("autotarget"))
         {
             PlayerPrefs.SetInt("autotarget", 1);
+            autoTarget = true;
         }
         else
         {
@@ -975,7 +976,7 @@ public class LouisaControl : CharacterControl
         float dmg = UnityEngine.Random.Range(0.95f * status.damage, 1.05f * status.damage);
 
         int chance = UnityEngine.Random.Range(0, 100);
-        bool crit = chance <= status.critical;
+        bool crit = chance < status.critical;
 
         if (crit && UnityEngine.Random.Range(0, 100) < status.crit_boost)
         {
@@ -995,7 +996,7 @@ public class LouisaControl : CharacterControl
         float dmg = UnityEngine.Random.Range(0.95f, 1.05f) * status.damage;
 
         int chance = UnityEngine.Random.Range(0, 100);
-        bool crit = chance <= status.critical ? true : false;
+        bool crit = chance < status.critical ? true : false;
 
         if (crit && UnityEngine.Random.Range(0, 100) < status.crit_boost)
         {
@@ -1042,7 +1043,7 @@ public class LouisaControl : CharacterControl
         dmg += dmg * status.burst / 100;
 
         int chance = UnityEngine.Random.Range(0, 100);
-        bool crit = chance <= status.critical;
+        bool crit = chance < status.critical;
 
         if (crit && UnityEngine.Random.Range(0, 100) < status.crit_boost)
         {
@@ -1094,7 +1095,7 @@ public class LouisaControl : CharacterControl
         dmg += dmg * status.burst / 100;
 
         int chance = UnityEngine.Random.Range(0, 100);
-        bool crit = chance <= status.critical;
+        bool crit = chance < status.critical;
 
         if (crit && UnityEngine.Random.Range(0, 100) < status.crit_boost)
         {
@@ -1128,7 +1129,7 @@ public class LouisaControl : CharacterControl
         float dmg = UnityEngine.Random.Range(0.95f * status.damage, 1.05f * status.damage);
 
         int chance = UnityEngine.Random.Range(0, 100);
-        bool crit = chance <= status.critical;
+        bool crit = chance < status.critical;
 
         if (crit && UnityEngine.Random.Range(0, 100) < status.crit_boost)
         {
@@ -1173,7 +1174,7 @@ public class LouisaControl : CharacterControl
         float dmg = status.damage * (status.skillA.damage / 100);
         dmg += dmg * status.burst / 100;
 
-        bool crit = UnityEngine.Random.Range(0, 100) <= status.critical;
+        bool crit = UnityEngine.Random.Range(0, 100) < status.critical;
 
         for (int i = 0; i < 5; i++)
         {
@@ -1272,7 +1273,10 @@ public class LouisaControl : CharacterControl
 
     public override void Ded()
     {
-        StopRapidShot();
+        if (rapidShooting)
+        {
+            StopRapidShot();
+        }
         commandInput = canSkill = canMove = canRoll = false;
     }
 

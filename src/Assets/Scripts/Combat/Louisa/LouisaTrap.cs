@@ -32,7 +32,7 @@ public class LouisaTrap : MonoBehaviour
         if (victim.CompareTag("Enemy"))
         {
             float finDmg = Random.Range(0.95f * damage, 1.05f * damage);
-            bool critHit = Random.Range(0, 100) <= critical;
+            bool critHit = Random.Range(0, 100) < critical;
 
             bool dead;
             victim.GetComponent<EnemyHealth>().TakeDamage(source, finDmg, critHit, 0, false, out dead);

@@ -97,7 +97,7 @@ public class LouisaAssassinate : MonoBehaviour
                     manager.SetTimeScale(0.1f, true);
                 }
             }
-            catch { }
+            catch (System.Exception e) { Debug.LogException(e); }
         }
     }
 
