@@ -141,10 +141,24 @@ public class BossTests : GameTest {
 		health.TakeDamage(s.Hero.transform, 500, false, 0, false, out _);
 		Assert.Equal(0.5f, health.hpPercent());
 		s.Hero.transform.position = c.transform.position + c.transform.forward * 10;
-		Bosses.Wall(c.transform.position + c.transform.forward * 4);
+		wall = Bosses.Wall(c.transform.position + c.transform.forward * 4);
 		Event(c, "roar");
 		Assert.True(Host.RunUntil(() => log.Last() == "chargeFailed", 15));
 		Assert.Equal(5, log.Count(t => t == "chargeRage"));
+
+		// with four minions alive a charge into the hero ends idle, and a charge far off is called back to the middle
+		Object.Destroy(wall);
+		for (int i = 0; i < 3; i++)
+			c.SendMessage("Summon");
+		c.SendMessage("AttackDone");
+		s.Hero.transform.position = c.transform.position + c.transform.forward * 3;
+		Event(c, "charge");
+		Assert.True(Host.RunUntil(() => log.Last() == "idle", 3));
+		Event(c, "charge");
+		s.Hero.transform.position = c.transform.position + c.transform.forward * 200;
+		Assert.True(Host.RunUntil(() => log.Last() == "idle", 10));
+		Assert.Equal(s.spawner.spawnPos[20].position, c.transform.position);
+		Assert.True(Host.RunUntil(() => log.Last() == "roar" || log.Last() == "barrage", 5));
 		Assert.Empty(Host.Errors);
 	}
 
@@ -161,11 +175,14 @@ public class BossTests : GameTest {
 		Vector3 at = w.transform.position;
 		Event(w, "teleport", "Teleport", "TeleportDone");
 		Assert.True(Vector3.Distance(at, w.transform.position) >= 6);
+		at = s.Hero.transform.position;
+		s.Hero.transform.position = s.spawner.spawnPos[21].position * 5;		// 12 from the middle: the minion comes between them
 		Event(w, "teleportMid", "TeleportMiddle", "TeleportMiddleDone");
 		Assert.Equal(s.spawner.spawnPos[21].position, w.transform.position);
 		Event(w, "channel");
 		Assert.True(w.shield.activeSelf);
-		Assert.Equal(2, StageScene.Enemies().Length);
+		Assert.Equal(0.01f, StageScene.Enemies().Single(e => e != health).transform.position.y, 3);
+		s.Hero.transform.position = at;
 		health.TakeDamage(s.Hero.transform, 150, false, 0, false, out _);		// the shield takes 10 % of its HP
 		Assert.Equal(0.95f, health.hpPercent(), 3);
 		Assert.False(w.shield.activeSelf);

@@ -145,6 +145,7 @@ public class DialogueTests : GameTest {
 
 		Host.RunSeconds(2f);
 		Assert.InRange(cam.transform.position.magnitude, 0f, 0.001f);
+		Assert.Null(Object.FindObjectOfType<PixelCrushers.DialogueSystem.SequencerCommands.SequencerCommandShake>());
 		Assert.Contains("medred", PlayerPrefs.GetString("inventory"));
 		Assert.Empty(Host.Errors);
 	}

@@ -176,6 +176,9 @@ public class EnemyAITests : GameTest {
 		e.SendMessage("PoisonBombs");
 		MageSpell[] bombs = Object.FindObjectsOfType<MageSpell>();
 		Assert.Equal(2, bombs.Length);
+		Vector3 at = e.transform.position;
+		e.TakeDamage(s.Hero.transform, 1, false, 1, false, out _);
+		Assert.NotEqual(at, e.transform.position);
 		StepTo(s, bombs[0].transform);
 		Host.RunSeconds(1);
 		Assert.Equal(285, Hp(s));
@@ -266,9 +269,13 @@ public class EnemyAITests : GameTest {
 		Assert.True(blades.bladeMail);
 		Assert.True(blades.transform.Find("blades").gameObject.activeSelf);
 		Assert.Equal(new[] { 0.55f, 0.55f, 0.5f }, StageScene.Enemies().Select(e => e.hpPercent()));
-		StepTo(s, Object.FindObjectsOfType<ElementalPond>()[0].transform);
+		Transform pond = Object.FindObjectsOfType<ElementalPond>()[0].transform;
+		StepTo(s, pond);
 		Host.Frame();
 		Assert.Equal(4, s.Hero.moveSpeed);
+		s.Hero.transform.position = Vector3.forward * 50;
+		Assert.True(Host.RunUntil(() => pond.gameObject.activeSelf, 2));		// the pool hands the pond out again
+		Assert.False(Host.RunUntil(() => !pond.gameObject.activeSelf, 3.6f));
 
 		dropper.Die();
 		StepTo(s, dropper.transform);
@@ -291,6 +298,43 @@ public class EnemyAITests : GameTest {
 		Assert.Equal(1, Count("shockwave"));
 		Assert.Equal(290, Hp(s));
 		Assert.False(Acts(s));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void AnEliteHopperHitAfterItsHopsStillHopsAgain() {
+		GameObject nest = Make("hopper");
+		nest.GetComponentInChildren<EnemyAI_Hopper>().eliteHopper = true;
+		var s = Stage(nest);
+		EnemyHealth e = Spawned();
+		for (int i = 1; i <= 4; i++) {
+			Assert.True(Triggered(e, "hop", 6, i));
+			e.SendMessage("Hop");
+			Assert.True(Triggered(e, "smash", 2, i));
+		}
+		s.HitAll(1);
+		Assert.True(Triggered(e, "hop", 8, 5));
+		Assert.Empty(Host.Errors);
+	}
+
+	// each hit stops its roaming and starts it again a second later; the walks still start on one roaming beat a second
+	[Fact]
+	public void AGiantMushroomHitNowAndThenStillRestsBetweenItsWalks() {
+		GameObject foe = Make("mushroom");
+		foe.GetComponent<EnemyStatus>().attackDelay = 1000;
+		var s = Stage(foe);
+		Animator anim = Spawned().GetComponent<Animator>();
+		for (int i = 0; i < 4; i++) {
+			s.HitAll(1);
+			Host.RunSeconds(1.05f);
+		}
+		float rest = 0, longest = 0;
+		for (int i = 0; i < 1200; i++) {
+			Host.Frame();
+			rest = anim.GetFloat("speed") == 0 ? rest + Time.deltaTime : 0;
+			longest = Mathf.Max(longest, rest);
+		}
+		Assert.InRange(longest, 0.5f, 1.1f);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -318,6 +362,9 @@ public class EnemyAITests : GameTest {
 		Assert.True(Triggered(e, "spell"));
 		e.SendMessage("IceRainLaunch");
 		Assert.Equal(1, Count("iceRain"));
+		Vector3 at = e.transform.position;
+		e.TakeDamage(s.Hero.transform, 1, false, 1, false, out _);
+		Assert.NotEqual(at, e.transform.position);
 		Host.RunSeconds(2.6f);
 		Assert.Equal(6, Count("spell"));
 		Host.RunSeconds(1);

@@ -70,7 +70,7 @@ public class StageTests : GameTest {
 		TitleScene.BuildManagers();
 		DialogueScene.Write("alaster/1-1/0", DialogueScene.Line(DialogueScene.Edna, "Demons ahead."));
 		DialogueScene.Write("alaster/1-1/1", DialogueScene.Line(DialogueScene.Edna, "Here they come!"));
-		var s = new StageScene { conversation = true }.Load();
+		var s = new StageScene { conversation = true, waves = new[] { 1 } }.Load();
 		Host.RunSeconds(3);
 		Assert.Equal(GAME_STATE.HOLD, s.gm.state);
 		Assert.Equal("Demons ahead.", DialogueScene.UI.line.text);
@@ -83,6 +83,9 @@ public class StageTests : GameTest {
 		DialogueScene.Click(1);
 		Assert.Equal(GAME_STATE.PLAYING, s.gm.state);
 		Assert.False(GameDataManager.instance.conversation.IsConversationRunning());
+		s.HitAll(1000);
+		Assert.True(Host.RunUntil(() => ResultShown(s)));
+		Assert.InRange(Gdm.GetNormalBestTime(1), 0.1f, 1.5f);	// the talk's hold is no play time
 		Assert.Empty(Host.Errors);
 	}
 
@@ -119,12 +122,15 @@ public class StageTests : GameTest {
 
 	[Fact]
 	public void TheHerosDeathFailsTheStageAndCountsIt() {
-		var s = new StageScene { stats = StageScene.Stats(1, 1000, 100, 0, 20, 10) }.Load();
+		GameObject imp = StageScene.Enemy();
+		imp.GetComponent<EnemyAI_Basic>().shakeOnHit = true;
+		var s = new StageScene { stats = StageScene.Stats(1, 1000, 100, 0, 20, 10), enemy = imp }.Load();
 		s.Hero.block = 0;
 		Host.RunSeconds(3);
 		EnemyHealth enemy = StageScene.Enemies()[0];
 		Assert.Contains("attack", enemy.GetComponent<Animator>().triggerLog);
 		enemy.SendMessage("Attack");
+		Assert.Equal((0.3f, 0.5f), (CamShaker.instance.shake, CamShaker.instance.shakeAmount));	// the hit's shake: 0.3 s at 0.5
 		Assert.Equal("0/300", s.Text("hp/value"));
 		Assert.True(s.gm.lose);
 		StageScene.Button("Btn_GU").Press();
@@ -142,6 +148,18 @@ public class StageTests : GameTest {
 		Assert.Equal(1, PlayerPrefs.GetInt("stageId"));
 		Assert.Equal("menu", PlayerPrefs.GetString("loadLevel"));
 		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void ABossDeathTakesTheCameraToTheBossInTheGivenTimeThenBackToTheHero() {
+		var s = new StageScene().Load();
+		Transform boss = new GameObject("boss").transform;
+		boss.position = s.Hero.transform.position + new Vector3(20f, 0f, 0f);
+		CombatCamera.instance.BossDead(s.Hero.transform, boss, false, 1f);
+		Host.RunSeconds(1f);
+		Assert.Equal(boss.position, Camera.main.transform.position);
+		Host.RunSeconds(1f);
+		Assert.Equal(s.Hero.transform.position, Camera.main.transform.position);
 	}
 
 	[Fact]

@@ -19,6 +19,7 @@ public class ElementalPond : MonoBehaviour {
             {
                 GameObject slw = Instantiate(debuff, Vector3.zero, Quaternion.identity);
                 slw.GetComponent<PlayerDebuff>().InflictDebuff(other.transform, 0f, 3f);
+                CancelInvoke("DelayDestroy");
                 EZ_PoolManager.Despawn(transform);
             }
         }

@@ -172,6 +172,9 @@ public class GameManager : MonoBehaviour {
 			lastInterval = ts;
 			timeLoaded += dT;
 		}
+		else{
+			lastInterval = Time.timeSinceLevelLoad;
+		}
 		if (Input.GetMouseButtonDown (0) && enableSkip) {
 			SkipResult ();
 		}
@@ -333,7 +336,7 @@ public class GameManager : MonoBehaviour {
 			clearTime = timeLoaded;
 			lose = true;
 			if(!win)
-				StartCoroutine(SetValues());
+				StartCoroutine("SetValues");
 		}
 	}
 	public void GoToMapSelect(){
@@ -468,14 +471,14 @@ public class GameManager : MonoBehaviour {
 					yield return null;
 			}
 			GameDataManager.instance.StageClear();
-			StartCoroutine(SetValues());
+			StartCoroutine("SetValues");
 		}
 		else if(lose){
 
 			clearTime = timeLoaded;
 			yield return new WaitForSeconds(4f);
 			GameDataManager.instance.StageFail();
-			StartCoroutine(SetValues());
+			StartCoroutine("SetValues");
 		}
 	}
 	IEnumerator QuitSeq(){
@@ -708,7 +711,7 @@ public class GameManager : MonoBehaviour {
 	public void SkipResult(){
 		if(resultDone) return;
 		resultDone = true;
-		StopCoroutine(SetValues());
+		StopCoroutine("SetValues");
 		iTween.Stop(gameObject);
 		
 		TimeSpan inSec = TimeSpan.FromSeconds(clearTime);

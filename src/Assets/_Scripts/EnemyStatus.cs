@@ -45,6 +45,7 @@ public class EnemyStatus : MonoBehaviour {
     public bool snared;
     float snareDuration;
     float normalSpeed;
+    Coroutine qap;
 
     [HideInInspector]public RadarIcon _radar;
 	
@@ -152,7 +153,9 @@ public class EnemyStatus : MonoBehaviour {
 
     public void QuickAntiPull()
     {
-        StartCoroutine(QAP());
+        if (qap != null) StopCoroutine(qap);
+        else if (antipull) return;
+        qap = StartCoroutine(QAP());
     }
 
     IEnumerator QAP()
@@ -160,6 +163,7 @@ public class EnemyStatus : MonoBehaviour {
         antipull = true;
         yield return new WaitForSeconds(2);
         antipull = false;
+        qap = null;
     }
 	
     public void Ensnare(float duration)

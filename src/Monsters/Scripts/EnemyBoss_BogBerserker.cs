@@ -250,7 +250,10 @@ public class EnemyBoss_BogBerserker : EnemyAI
     void Summon()
     {
         if (minions.Length == 0)
+        {
+            AllMinionsDead();
             return;
+        }
 
         MonsterSpawner monsterSpawner = MonsterSpawner.instance;
 

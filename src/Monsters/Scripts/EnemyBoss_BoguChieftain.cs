@@ -171,6 +171,8 @@ public class EnemyBoss_BoguChieftain : EnemyAI
                 rageChargecount = 0;
                 chargingSpeed = status.moveSpeed;
                 anim.SetFloat("spd", 1);
+                isAttacking = false;
+                trackTarget = true;
 
                 transform.position = center.position;
             }
@@ -299,6 +301,8 @@ public class EnemyBoss_BoguChieftain : EnemyAI
             chargingSpeed = status.moveSpeed;
             anim.SetFloat("spd", 1);
         }
+        if (minionCount >= maxMinion)
+            AttackDone();
     }
     void HornPlayEnd()
     {

@@ -79,8 +79,8 @@ public class DamageHUD : MonoBehaviour {
                     break;
                 case 1:
                     digit[0].sprite2D = null;
-                    digit[1].sprite2D = number[(int)char.GetNumericValue(charArray[0])];
-                    digit[2].sprite2D = null;
+                    digit[1].sprite2D = null;
+                    digit[2].sprite2D = number[(int)char.GetNumericValue(charArray[0])];
                     digit[3].sprite2D = null;
                     digit[4].sprite2D = null;
 

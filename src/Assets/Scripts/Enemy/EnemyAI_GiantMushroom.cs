@@ -28,6 +28,7 @@ public class EnemyAI_GiantMushroom : EnemyAI {
     private float pullDistance;
     private float releaseDistance;
     private bool pulled;
+    private Coroutine freeRoam;
 
     // Use this for initialization
     void Start () {
@@ -43,7 +44,7 @@ public class EnemyAI_GiantMushroom : EnemyAI {
         }
 
         Invoke("EnableMove", 1f);
-        StartCoroutine(FreeRoam());
+        freeRoam = StartCoroutine(FreeRoam());
         StartCoroutine(AttackTimer());
     }
 	
@@ -145,6 +146,8 @@ public class EnemyAI_GiantMushroom : EnemyAI {
         }
 
         Invoke("EnableMove", 2f);
+
+        GetComponent<EnemyHealth>().SuperArmor(false);
     }
 
     IEnumerator AttackSequence()
@@ -173,7 +176,11 @@ public class EnemyAI_GiantMushroom : EnemyAI {
 
     void DisableMove()
     {
-        StopCoroutine(FreeRoam());
+        if (freeRoam != null)
+        {
+            StopCoroutine(freeRoam);
+            freeRoam = null;
+        }
         iTween.Stop(gameObject);
         canMove = false;
         reached = false;
@@ -187,7 +194,8 @@ public class EnemyAI_GiantMushroom : EnemyAI {
         canMove = true;
         reached = true;
 
-        StartCoroutine(FreeRoam());
+        if (freeRoam != null) StopCoroutine(freeRoam);
+        freeRoam = StartCoroutine(FreeRoam());
     }
 
     public override void Pull(Transform source, float distance, float maxDistance)

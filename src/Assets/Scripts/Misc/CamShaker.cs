@@ -42,6 +42,10 @@ public class CamShaker : MonoBehaviour {
             camTransform.localPosition = originalPos + Random.insideUnitSphere * shakeAmount;
 
             shake -= Time.deltaTime * decreaseFactor;
+            if (shake <= 0f)
+            {
+                camTransform.localPosition = originalPos;
+            }
 
             if (shakeAmount > 0)
             {
@@ -67,8 +71,8 @@ public class CamShaker : MonoBehaviour {
 
     public void ShakeWithParam(float magnitude, float duration)
     {
-        shake = magnitude;
-        shakeAmount = duration;
+        shake = duration;
+        shakeAmount = magnitude;
     }
 
     public void EarthQuake(float magnitude, float duration)

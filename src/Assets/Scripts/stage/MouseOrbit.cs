@@ -148,7 +148,7 @@ public class MouseOrbit : MonoBehaviour
 						return;
 					}
 					iTween.PutOnPath(gameObject, pbMovePath, percentage);
-					iTween.PutOnPath(shLookTarget, pbLookPath, percentage);
+					iTween.PutOnPath(pbLookTarget, pbLookPath, percentage);
 					transform.LookAt(iTween.PointOnPath(pbLookPath, percentage));
 					break;
 

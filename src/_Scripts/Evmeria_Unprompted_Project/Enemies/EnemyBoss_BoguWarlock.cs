@@ -383,7 +383,7 @@ public class EnemyBoss_BoguWarlock : EnemyAI
         if (d > 8)
         {
             Vector3 playerToBoss = (transform.position - target.position).normalized;
-            Vector3 perpendicularDirection = Vector3.Cross(playerToBoss, Vector3.right);
+            Vector3 perpendicularDirection = Vector3.Cross(playerToBoss, Vector3.up);
 
             Vector3 halfDistance = (transform.position + target.position) / 2;
             Vector3 spawnPosotion = halfDistance + perpendicularDirection + Vector3.up * .01f;

@@ -234,7 +234,7 @@ public class EnemyAI_Hopper : EnemyAI
     }
     override public void Hit()
     {
-        CancelInvoke();
+        CancelInvoke("EnableMove");
         DisableMove();
         Invoke("EnableMove", 0.5f);
     }

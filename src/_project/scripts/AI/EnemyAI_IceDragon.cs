@@ -20,6 +20,7 @@ public class EnemyAI_IceDragon : EnemyAI
     private float releaseDistance;
     private bool pulled;
     private bool reached = true;
+    private Coroutine freeRoam;
     void Start()
     {
         manager = GameManager.instance;
@@ -31,7 +32,7 @@ public class EnemyAI_IceDragon : EnemyAI
             HpBarManager.instance.CreateMyHpBar(transform);
         }
         Invoke("EnableMove", 1);
-        StartCoroutine(FreeRoam());
+        freeRoam = StartCoroutine(FreeRoam());
         StartCoroutine(AttackTimer());
     }
 
@@ -110,6 +111,7 @@ public class EnemyAI_IceDragon : EnemyAI
             ));
         Invoke("IceRain", 3);
         Destroy(iceRainObj, 4);
+        transform.GetComponent<EnemyHealth>().SuperArmor(false);
     }
     void IceRain()
     {
@@ -148,7 +150,11 @@ public class EnemyAI_IceDragon : EnemyAI
     //Enable/Disable the Free Roaming status
     void DisableMove()
     {
-        StopCoroutine(FreeRoam());
+        if (freeRoam != null)
+        {
+            StopCoroutine(freeRoam);
+            freeRoam = null;
+        }
         iTween.Stop(gameObject);
         canMove = false;
         reached = false;
@@ -159,7 +165,8 @@ public class EnemyAI_IceDragon : EnemyAI
         pulled = false;
         canMove = true;
         reached = true;
-        StartCoroutine(FreeRoam());
+        if (freeRoam != null) StopCoroutine(freeRoam);
+        freeRoam = StartCoroutine(FreeRoam());
     }
     override public void Pull(Transform source, float distance, float maxDistance)
     {

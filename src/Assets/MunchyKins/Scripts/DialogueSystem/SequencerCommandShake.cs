@@ -15,7 +15,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands {
 			originalPos = Camera.main.transform.position;
 			duration = GetParameterAs<double>(0, 2);
 			iTween.ShakePosition(Camera.main.gameObject, iTween.Hash(
-				"amount", magnitude, "time", duration, "oncomplete", "StopShake"
+				"amount", magnitude, "time", duration, "oncomplete", "StopShake", "oncompletetarget", gameObject
 			));
 		}
 

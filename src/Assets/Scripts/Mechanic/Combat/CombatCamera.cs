@@ -90,10 +90,10 @@ public class CombatCamera : MonoBehaviour {
             returned = true;
             float t = 0;
             Vector3 startingPos = transform.position;
-            while (t < 0.1f)
+            while (t < time)
             {
                 t += Time.deltaTime;
-                transform.position = Vector3.Lerp(startingPos, target.position - posOffset, t);
+                transform.position = Vector3.Lerp(startingPos, target.position - posOffset, t / time);
                 yield return 0;
             }
 
@@ -105,7 +105,7 @@ public class CombatCamera : MonoBehaviour {
             while (t < 0.5f)
             {
                 t += Time.deltaTime;
-                transform.position = Vector3.Lerp(startingPos, target.position - posOffset, t);
+                transform.position = Vector3.Lerp(startingPos, target.position - posOffset, t / 0.5f);
                 yield return 0;
             }
             enableFollow = true;
