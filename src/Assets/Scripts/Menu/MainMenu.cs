@@ -1106,11 +1106,11 @@ public class MainMenu : MonoBehaviour
         else
             priceString = string.Format("{0:#,0}", itemPrice);
 
-        string textcolker = isRuby ? "[ff0055]" : "[ffff00]";
+        string textColor = isRuby ? "[ff0055]" : "[ffff00]";
         string textcurrency = isRuby ? " Ruby[-]?" : " Golds[-]?";
 
         UILabel lbl = buyingWindow.transform.Find("Sprite/Label").GetComponent<UILabel>();
-        lbl.text = "Buying [ffff00]" + itemName + "[-] for " + textcolker + priceString + textcurrency;
+        lbl.text = "Buying [ffff00]" + itemName + "[-] for " + textColor + priceString + textcurrency;
 
         buyingWindow.SetActive(true);
     }
