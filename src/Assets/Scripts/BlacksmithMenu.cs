@@ -879,7 +879,7 @@ public class BlacksmithMenu : MonoBehaviour
 
         max = (value / factor) * 10;
 
-        max = (int)Mathf.RoundToInt(max);
+        max = Mathf.RoundToInt(max);
         if (max == 13)
         {
             result = true;
