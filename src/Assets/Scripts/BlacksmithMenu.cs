@@ -2058,8 +2058,8 @@ public class BlacksmithMenu : MonoBehaviour
 						{
 							InventoryManager.instance.ReduceMaterial(c_materials[i].material.ToString(),
 																		c_materials[i].amount);
-							Item count = im.materialDatabase.GetItem(c_materials[i].material.ToString());
-							if (count.amount <= 0)
+							Item material = im.materialDatabase.GetItem(c_materials[i].material.ToString());
+							if (material.amount <= 0)
 							{
 								inventoryReference.DeleteMaterialByKey(c_materials[i].material.ToString());
 							}
@@ -2084,8 +2084,8 @@ public class BlacksmithMenu : MonoBehaviour
 					{
 						InventoryManager.instance.ReduceMaterial(c_materials[i].material.ToString(),
 						                                         c_materials[i].amount);
-						Item count = im.materialDatabase.GetItem(c_materials[i].material.ToString());
-						if (count.amount <= 0)
+						Item material = im.materialDatabase.GetItem(c_materials[i].material.ToString());
+						if (material.amount <= 0)
 						{
 							inventoryReference.DeleteMaterialByKey(c_materials[i].material.ToString());
 						}
