@@ -1208,8 +1208,7 @@ public class MainMenu : MonoBehaviour
     public void ToggleHideCostume()
     {
         cosuHidden = !cosuHidden;
-        int temp = cosuHidden ? 1 : 0;
-        PlayerPrefs.SetInt("hideCostume", temp);
+        PlayerPrefs.SetInt("hideCostume", cosuHidden ? 1 : 0);
         instance.charRef.GetComponent<GearChanger>().ChangeCostume();
 
     }
