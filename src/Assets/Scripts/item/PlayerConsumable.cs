@@ -57,8 +57,7 @@ public class PlayerConsumable : MonoBehaviour
 		}
 
 		// save the whole class to one string
-		string _json = JsonUtility.ToJson(this);
-		PlayerPrefs.SetString("consumable", _json);
+		PlayerPrefs.SetString("consumable", JsonUtility.ToJson(this));
 	}
 
 	public void ChangeItem(ConsumeSlot slot, Item newItem, int amount)
