@@ -782,7 +782,7 @@ public class EdnaControl : CharacterControl
         float knockback = normal ? 1 : 2.5f;
         float modifier = normal ? .01f : 0.05f;
 
-        GameObject proj = (GameObject)Instantiate(projToSpawn, source.position, transform.rotation);
+        GameObject proj = Instantiate(projToSpawn, source.position, transform.rotation);
         proj.GetComponent<EdnaProjectile>().Shoot(transform, damageFinal, critical, knockback, modifier);
     }
 
