@@ -855,30 +855,30 @@ public class EdnaControl : CharacterControl
         dmg += dmg * status.burst / 100f;
         bool crit = Random.Range(0, 100) < status.critical ? true : false;
 
+        float explosionDelay = new float();
         float knockback = new float();
-        float speed = new float();
 
         switch (this.fs.level)
         {
             case 1:
                 fs = flameStrike[0];
                 HideHandFlame();
-                knockback = 0.1f;
-                speed = 2.5f;
+                explosionDelay = 0.1f;
+                knockback = 2.5f;
                 break;
             case 2:
                 fs = flameStrike[1];
                 dmg *= 1.1f;
                 HideHandFlame();
-                knockback = 0.15f;
-                speed = 3.25f;
+                explosionDelay = 0.15f;
+                knockback = 3.25f;
                 break;
             case 3:
                 fs = flameStrike[2];
                 dmg *= 1.2f;
                 HideHandFlame();
-                knockback = 0.15f;
-                speed = 4;
+                explosionDelay = 0.15f;
+                knockback = 4;
                 break;
             default:
                 fs = null;
@@ -888,7 +888,7 @@ public class EdnaControl : CharacterControl
         if (fs)
         {
             GameObject wave = Instantiate(fs, mid.position, transform.rotation);
-            wave.GetComponent<EdnaProjectile>().Shoot(transform, dmg, crit, speed, knockback);
+            wave.GetComponent<EdnaProjectile>().Shoot(transform, dmg, crit, knockback, explosionDelay);
 
             bool refresh = Random.Range(0, 100) < status.AT_refresh;
 
