@@ -778,12 +778,12 @@ public class EdnaControl : CharacterControl
         float critRoll = Random.Range(0, 100);
         bool critical = critRoll < status.critical ? true : false;
 
-        //Get projectile modifier
+        //Get projectile knockback and explosion delay
         float knockback = normal ? 1 : 2.5f;
-        float modifier = normal ? .01f : 0.05f;
+        float explosionDelay = normal ? .01f : 0.05f;
 
         GameObject proj = Instantiate(projToSpawn, source.position, transform.rotation);
-        proj.GetComponent<EdnaProjectile>().Shoot(transform, damageFinal, critical, knockback, modifier);
+        proj.GetComponent<EdnaProjectile>().Shoot(transform, damageFinal, critical, knockback, explosionDelay);
     }
 
     void PyroWave()
