@@ -806,9 +806,9 @@ public class EdnaControl : CharacterControl
                 wave = Instantiate(pyroWave[1], pyroWaveStart.position, transform.rotation);
                 EdnaPyroWave[] waves = wave.GetComponentsInChildren<EdnaPyroWave>();
 
-                foreach (EdnaPyroWave lh in waves)
+                foreach (EdnaPyroWave part in waves)
                 {
-                    lh.SetDamage(transform, dmg, status.critical);
+                    part.SetDamage(transform, dmg, status.critical);
                 }
 
                 break;
@@ -816,9 +816,9 @@ public class EdnaControl : CharacterControl
                 wave = Instantiate(pyroWave[2], pyroWaveStart.position, transform.rotation);
                 EdnaPyroWave[] wave2 = wave.GetComponentsInChildren<EdnaPyroWave>();
 
-                foreach (EdnaPyroWave lh in wave2)
+                foreach (EdnaPyroWave part in wave2)
                 {
-                    lh.SetDamage(transform, dmg, status.critical);
+                    part.SetDamage(transform, dmg, status.critical);
                 }
 
                 break;
