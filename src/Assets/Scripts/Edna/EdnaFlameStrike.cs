@@ -93,9 +93,9 @@ public class EdnaFlameStrike : MonoBehaviour
 
     bool BurnProc()
     {
-        float crit = Random.Range(0, 100);
+        float roll = Random.Range(0, 100);
 
-        if (crit < projSource.GetComponent<EdnaControl>().burnChance)
+        if (roll < projSource.GetComponent<EdnaControl>().burnChance)
         {
             return true;
         }
