@@ -35,10 +35,10 @@ public class SoulDreadChasm : MonoBehaviour
 
     IEnumerator <float> CommenceAttack()
     {
-        bool activ = true;
+        bool active = true;
         float finDmg = damage;
         
-        while(activ)
+        while(active)
         {            
             m_audio.PlayOneShot(attackClip);
 
@@ -87,11 +87,11 @@ public class SoulDreadChasm : MonoBehaviour
 
             if (forceEnd)
             {
-                activ = false;
+                active = false;
             }
             else
             {
-                activ = sc.CanUseSoul(1);
+                active = sc.CanUseSoul(1);
             }
         }
         
