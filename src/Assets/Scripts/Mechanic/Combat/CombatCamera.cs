@@ -47,8 +47,7 @@ public class CombatCamera : MonoBehaviour {
     }
 
     public void AdjustOffsetY (float newOffsetY) {
-        Vector3 pos = new Vector3(posOffset.x, newOffsetY, posOffset.z);
-        posOffset = pos;
+        posOffset = new Vector3(posOffset.x, newOffsetY, posOffset.z);
     }
 
     public void BossDead (Transform source, Transform newTarget, bool useTween, float time) {
