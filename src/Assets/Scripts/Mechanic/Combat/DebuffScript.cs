@@ -14,7 +14,7 @@ public class DebuffScript : MonoBehaviour {
     private EnemyStatus enemy_stat;
     private EnemyHealth enemy_hp;
 
-    private Renderer targetMat;
+    private Renderer targetRenderer;
 
     private float extendedDuration;
     private float conversionMod;
@@ -35,7 +35,7 @@ public class DebuffScript : MonoBehaviour {
                 {
                     CancelInvoke();
                     enemy_hp.debuff = null;
-                    targetMat.material.color = Color.white;
+                    targetRenderer.material.color = Color.white;
                     Destroy(this.gameObject);
                 }
             }
@@ -60,8 +60,8 @@ public class DebuffScript : MonoBehaviour {
             m_duration = duration + ((extendedDuration / 100) * duration);
             
         }
-        targetMat = m_target.FindChild("body").GetComponent<Renderer>();
-        targetMat.material.color = Color.red;
+        targetRenderer = m_target.FindChild("body").GetComponent<Renderer>();
+        targetRenderer.material.color = Color.red;
         InvokeRepeating("Damage", 0.5f, 1f);
     }
 
