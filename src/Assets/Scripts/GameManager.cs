@@ -259,7 +259,7 @@ public class GameManager : MonoBehaviour {
 	public void Spawn(Transform spawnPoint){
 		switch(selected.ToLower()){
 		case "edna":
-			activeCharacter = GameObject.Instantiate(edna, spawnPoint.position, spawnPoint.rotation) as GameObject;
+			activeCharacter = GameObject.Instantiate(edna, spawnPoint.position, spawnPoint.rotation);
 			alasterControlUI.SetActive(false);
 			louisaControlUI.SetActive(false);
 			soulControlUI.SetActive(false);
@@ -267,7 +267,7 @@ public class GameManager : MonoBehaviour {
 			portraitTex.mainTexture = face_edna;
 			break;
 		case "louisa":
-			activeCharacter = GameObject.Instantiate(louisa, spawnPoint.position, spawnPoint.rotation) as GameObject;
+			activeCharacter = GameObject.Instantiate(louisa, spawnPoint.position, spawnPoint.rotation);
 			louisaControlUI.SetActive(true);
 			alasterControlUI.SetActive(false);
 			ednaControlUI.SetActive(false);
@@ -275,7 +275,7 @@ public class GameManager : MonoBehaviour {
 			portraitTex.mainTexture = face_louisa;
 			break;
 		case "soul":
-			activeCharacter = GameObject.Instantiate(soul, spawnPoint.position, spawnPoint.rotation) as GameObject;
+			activeCharacter = GameObject.Instantiate(soul, spawnPoint.position, spawnPoint.rotation);
 			soulControlUI.SetActive(true);
 			soulBeads.SetActive(true);
 			alasterControlUI.SetActive(false);
@@ -284,7 +284,7 @@ public class GameManager : MonoBehaviour {
 			portraitTex.mainTexture = face_soul;
 			break;
 		default:
-			activeCharacter = GameObject.Instantiate(alaster, spawnPoint.position, spawnPoint.rotation) as GameObject;
+			activeCharacter = GameObject.Instantiate(alaster, spawnPoint.position, spawnPoint.rotation);
 			ednaControlUI.SetActive(false);
 			louisaControlUI.SetActive(false);
 			alasterControlUI.SetActive(true);
@@ -361,7 +361,7 @@ public class GameManager : MonoBehaviour {
 			fire = furyAuraSoul;
 		else
 			fire = furyAura;
-		fury = GameObject.Instantiate(fire, Vector3.zero, fire.transform.rotation) as GameObject;
+		fury = GameObject.Instantiate(fire, Vector3.zero, fire.transform.rotation);
 		fury.GetComponent<FollowObject>().SetTarget(ActivePlayer.instance.transform, Vector3.up * 0.01f);
 	}
 	public void DeactivateFury(){
