@@ -127,7 +127,7 @@ public class EnemyAI_Boomer : EnemyAI {
     {
         weapon.SetActive(false);
 
-        GameObject projectileObj = Instantiate(projectile, caster.position, transform.rotation) as GameObject;
+        GameObject projectileObj = Instantiate(projectile, caster.position, transform.rotation);
         projectileObj.GetComponent<EnemyBoomerang>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage, target.position + Vector3.up * caster.transform.position.y);
     }
 

@@ -141,7 +141,7 @@ public class EnemyAI_GiantMushroom : EnemyAI {
     {
         for (int i = 0; i < bombPos.Length; i ++)
         {
-            GameObject bomb = Instantiate(poisonBomb, bombPos[i].position, Quaternion.identity) as GameObject;
+            GameObject bomb = Instantiate(poisonBomb, bombPos[i].position, Quaternion.identity);
             bomb.GetComponent<MageSpell>().Set(transform, status.damage * 1.5f);
         }
 
