@@ -395,8 +395,7 @@ public class GameManager : MonoBehaviour {
 			StartCoroutine(RoomClearSeq());
 	}
 	public void StageClear(){
-		bool isEF = RoomManager.instance.isEndlessFortress;
-		if(!isEF){
+		if(!RoomManager.instance.isEndlessFortress){
 			win = true;
 			if(!lose){
 				SendClearData();
@@ -518,8 +517,7 @@ public class GameManager : MonoBehaviour {
 		screenFade.SetTrigger("fadeout");
 		GameDataManager.instance.conversation.GameScene(false);
 		yield return new WaitForSeconds(1f);
-		string thisLv = Application.loadedLevelName;
-		PlayerPrefs.SetString("loadLevel", thisLv);
+		PlayerPrefs.SetString("loadLevel", Application.loadedLevelName);
 		Application.LoadLevel("load");	
 	}
 	public void ReturnToMenu(){
@@ -757,8 +755,7 @@ public class GameManager : MonoBehaviour {
 	}
 	public void ApplyBonusGold(){
 		GameDataManager.instance.AddGold(Mathf.FloorToInt(goldEarned * 0.5f));
-		int val = Mathf.FloorToInt(goldEarned * 1.5f);
-		iTween.ValueTo(gameObject, iTween.Hash("from", goldEarned, "to", val, "time", 1, "onupdate", "UpdateGold"));
+		iTween.ValueTo(gameObject, iTween.Hash("from", goldEarned, "to", Mathf.FloorToInt(goldEarned * 1.5f), "time", 1, "onupdate", "UpdateGold"));
 	}
 	public void GoToNextStage(){
 		StartCoroutine(NextStageSeq());
