@@ -414,9 +414,7 @@ public class RoomManager : MonoBehaviour {
 
 		int rand = Random.Range(0, 2);
 
-		int num = rand == 0 ? a : b;
-
-		return num;
+		return rand == 0 ? a : b;
 		
 	}
 	

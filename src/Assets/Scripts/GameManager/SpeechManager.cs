@@ -23,7 +23,6 @@ public class SpeechManager : MonoBehaviour {
 		if(!usespeech)
 			return;
 		
-		GameObject temp = NGUITools.AddChild(container, bubbles);
-		temp.GetComponent<SpeechText>().ShowSpeech(source, text, duration);
+		NGUITools.AddChild(container, bubbles).GetComponent<SpeechText>().ShowSpeech(source, text, duration);
 	}
 }
