@@ -273,8 +273,6 @@ using UnityEngine;
 
     public string ConvertFromByte(byte[] source)
     {
-        string str =  System.Text.Encoding.ASCII.GetString(source);
-        
-        return str;
+        return System.Text.Encoding.ASCII.GetString(source);
     }
 }
