@@ -97,9 +97,7 @@ public class VersionChecker : MonoBehaviour
         int part1 = int.Parse(exploded[0]);
         int part2 = int.Parse(exploded[1]);
 
-        int value = (part1 * 100) + part2;
-
-        return value;
+        return (part1 * 100) + part2;
     }
 
 }
