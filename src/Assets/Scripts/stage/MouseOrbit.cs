@@ -98,8 +98,7 @@ public class MouseOrbit : MonoBehaviour
 				rotationXAxis -= velocityY;
 				rotationXAxis = ClampAngle(rotationXAxis, yMinLimit, yMaxLimit);
 			
-				Quaternion toRotation = Quaternion.Euler(rotationXAxis, rotationYAxis, 0);
-				Quaternion rotation = toRotation;
+				Quaternion rotation = Quaternion.Euler(rotationXAxis, rotationYAxis, 0);
 
 				distance = Mathf.Clamp(distance - Input.GetAxis("Mouse ScrollWheel") * 5, distanceMin, distanceMax);
 				Vector3 negDistance = new Vector3(0.0f, 0.0f, -distance);
