@@ -892,7 +892,7 @@ public class SoulControl : CharacterControl {
 
   void SoulSnatch(){
 
-    GameObject _ss = (GameObject)Instantiate(soulSnatch,transform.position+(transform.TransformDirection(ssPivot.relativePos)),transform.rotation*Quaternion.Euler(ssPivot.relativeRot));
+    GameObject _ss = Instantiate(soulSnatch,transform.position+(transform.TransformDirection(ssPivot.relativePos)),transform.rotation*Quaternion.Euler(ssPivot.relativeRot));
 
     float m = soulAmount >= 5 ? 2 : 1;
 
@@ -932,7 +932,7 @@ public class SoulControl : CharacterControl {
 
     totalDmg += (totalDmg * status.burst / 100);
 
-    vreap = (GameObject)Instantiate(violentReap,transform.position,violentReap.transform.rotation);
+    vreap = Instantiate(violentReap,transform.position,violentReap.transform.rotation);
 
     vreap.GetComponent<SoulViolentReap>().SetDamage(transform,totalDmg,status.critical,vreapFollow,vreapSoulLevel,wpMesh.mesh,wpRenderer.material);
 
@@ -964,7 +964,7 @@ public class SoulControl : CharacterControl {
 
     totalDmg += (totalDmg * status.burst / 100);
 
-    dchasm = (GameObject)Instantiate(dreadChasm,transform.position,dreadChasm.transform.rotation);
+    dchasm = Instantiate(dreadChasm,transform.position,dreadChasm.transform.rotation);
 
     dchasm.GetComponent<SoulDreadChasm>().SetDamage(transform,totalDmg,0);
 
@@ -996,7 +996,7 @@ public class SoulControl : CharacterControl {
 
     totalDmg += (totalDmg * status.burst / 100);
 
-    GameObject se = (GameObject)Instantiate(soulEruption,blackHoleSrc.position,Quaternion.identity);
+    GameObject se = Instantiate(soulEruption,blackHoleSrc.position,Quaternion.identity);
 
     se.GetComponent<SoulSoulEruption>().SetDamage(transform,totalDmg,status.critical);
 
@@ -1046,7 +1046,7 @@ public class SoulControl : CharacterControl {
 
     status.manager.ActivateFury();
 
-    GameObject ps = (GameObject)Instantiate(powerStomp,transform.position,powerStomp.transform.rotation);
+    GameObject ps = Instantiate(powerStomp,transform.position,powerStomp.transform.rotation);
 
     ps.GetComponent<AlasterPowerStomp>().SetDamage(transform,status.damage*.6f,status.critical);
 
