@@ -218,7 +218,7 @@ public class InventoryGUI : MonoBehaviour {
             eq = new List<Equipment>();
 
             for (int i = 0; i < count; i++) {
-                eq.Add((Equipment)ScriptableObject.CreateInstance<Equipment>());
+                eq.Add(ScriptableObject.CreateInstance<Equipment>());
                 JsonUtility.FromJsonOverwrite(inventory.equipmentData[i], eq[i]);
                 equipItems[i].AssignValue(eq[i].id, "+" + eq[i].enhanceLevel);
             }
@@ -238,7 +238,7 @@ public class InventoryGUI : MonoBehaviour {
             material = new List<Item>();
 
             for (int i = 0; i < count; i++) {
-                material.Add((Item)ScriptableObject.CreateInstance<Item>());
+                material.Add(ScriptableObject.CreateInstance<Item>());
                 JsonUtility.FromJsonOverwrite(inventory.materialData[i], material[i]);
                 materialItems[i].AssignValue(material[i].id, material[i].amount.ToString());
             }
@@ -259,7 +259,7 @@ public class InventoryGUI : MonoBehaviour {
             consumable = new List<Item>();
 
             for (int i = 0; i < count; i++) {
-                consumable.Add((Item)ScriptableObject.CreateInstance<Item>());
+                consumable.Add(ScriptableObject.CreateInstance<Item>());
                 JsonUtility.FromJsonOverwrite(inventory.consumeData[i], consumable[i]);
                 consumeItems[i].AssignValue(consumable[i].id, consumable[i].amount.ToString());
             }
