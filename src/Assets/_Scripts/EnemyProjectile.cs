@@ -91,8 +91,7 @@ public class EnemyProjectile : MonoBehaviour {
                 { }
                 else
                 {
-                    GameObject debuffObj = Instantiate(debuff, Vector3.zero, Quaternion.identity)
-                        as GameObject;
+                    GameObject debuffObj = Instantiate(debuff, Vector3.zero, Quaternion.identity);
                     debuffObj.GetComponent<PlayerDebuff>().InflictDebuff(target, damage, debuffDuration);
                 }
             }

@@ -35,7 +35,7 @@ public class HopperParentObj : MonoBehaviour {
 		targetPos = new Vector3(randomX, 0.01f, randomZ);
 		
 		if(warningArea)
-			warning = Instantiate(warningArea, targetPos, Quaternion.identity) as GameObject;
+			warning = Instantiate(warningArea, targetPos, Quaternion.identity);
 		
 		iTween.MoveBy(core, iTween.Hash("y", lobHeight, "time", travelSpeed/2,	"easeType", iTween.EaseType.easeOutQuad));
 		iTween.MoveBy(core, iTween.Hash("y", -lobHeight, "time", travelSpeed/2, "delay", travelSpeed/2, "easeType", iTween.EaseType.easeInCubic));

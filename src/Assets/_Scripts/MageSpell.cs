@@ -21,7 +21,7 @@ public class MageSpell : MonoBehaviour {
 		dmg = damage;
 
 		if(warningPrefab) {
-			warning = Instantiate(warningPrefab, transform.position, transform.rotation) as GameObject;
+			warning = Instantiate(warningPrefab, transform.position, transform.rotation);
 		}
 
 		Invoke("Attack", delay);
@@ -46,7 +46,7 @@ public class MageSpell : MonoBehaviour {
                 { }
                 else{
                     if(debuff){
-                        GameObject x = Instantiate(debuff, Vector3.zero, Quaternion.identity) as GameObject;
+                        GameObject x = Instantiate(debuff, Vector3.zero, Quaternion.identity);
                         x.GetComponent<PlayerDebuff>().InflictDebuff(hitList[0].transform, dmg, debuffDuration);
                     }
                     if(stunDuration > 0)
