@@ -36,7 +36,7 @@ public class FpsCounter : MonoBehaviour
 
             // Display it
             fps = string.Format("FPS: {0}",
-                 Mathf.RoundToInt((float)frameCount / timeSpan));
+                 Mathf.RoundToInt(frameCount / timeSpan));
         }
 
     }
