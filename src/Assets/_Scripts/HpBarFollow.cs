@@ -67,8 +67,7 @@ public class HpBarFollow : MonoBehaviour {
         }
 		try{
 			iTween.Stop(gameObject);
-			var currentTemp = current;
-			iTween.ValueTo(gameObject, iTween.Hash("from", currentTemp, "to", percent,
+			iTween.ValueTo(gameObject, iTween.Hash("from", current, "to", percent,
                 "time", 0.5f, "easetype", iTween.EaseType.easeOutExpo, "onupdate", "UpdateValue"));
 		}catch{}
 	}

@@ -202,8 +202,7 @@ public class ECDialogueUI : MonoBehaviour, IDialogueUI
 
 	public void Hold(string time){
 		DisableContinue();
-		int _time = int.Parse(time);
-		Invoke("EnableContinue", _time);
+		Invoke("EnableContinue", int.Parse(time));
 	}
 
 	public void StopConversation(){
