@@ -294,9 +294,9 @@ public class SoulControl : CharacterControl {
     //soul reserve chance
     if(soulAmount - amt >= 0){
 
-      float criticalChance = Random.Range(0,100f);
+      float reserveChance = Random.Range(0,100f);
 
-      if(criticalChance > status.soulReserve_chance){
+      if(reserveChance > status.soulReserve_chance){
 
         soulAmount -= amt;
       }
@@ -590,9 +590,9 @@ public class SoulControl : CharacterControl {
 
     if(atkIndex < 3){
 
-      float criticalChance = Random.Range(0,100f);
+      float empowerChance = Random.Range(0,100f);
 
-      if(criticalChance < status.soulAtk_chance){
+      if(empowerChance < status.soulAtk_chance){
 
         empoweredSlash = true;
 
