@@ -144,8 +144,8 @@ public class DropItem : MonoBehaviour {
         //if customize size
         if (customSize)
         {
-            float perSiz = 1f + (randomPct / 100f) * 1.3f;
-            transform.localScale = Vector3.one * perSiz;
+            float sizeFactor = 1f + (randomPct / 100f) * 1.3f;
+            transform.localScale = Vector3.one * sizeFactor;
         }
 
         amount = Mathf.FloorToInt(value);
