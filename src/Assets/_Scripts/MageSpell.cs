@@ -46,8 +46,8 @@ public class MageSpell : MonoBehaviour {
                 { }
                 else{
                     if(debuff){
-                        GameObject x = Instantiate(debuff, Vector3.zero, Quaternion.identity);
-                        x.GetComponent<PlayerDebuff>().InflictDebuff(hitList[0].transform, dmg, debuffDuration);
+                        GameObject debuffObj = Instantiate(debuff, Vector3.zero, Quaternion.identity);
+                        debuffObj.GetComponent<PlayerDebuff>().InflictDebuff(hitList[0].transform, dmg, debuffDuration);
                     }
                     if(stunDuration > 0)
                         hitList[0].GetComponent<PlayerHealth>().Stun(stunDuration);
