@@ -115,7 +115,7 @@ public class PlayerHealth : MonoBehaviour {
 		if(stunned != null){
 			StopCoroutine(stunned);
 		}
-		control.Ded();
+		control.Die();
 		if(manager){
 			manager.StageFailed();
 		}

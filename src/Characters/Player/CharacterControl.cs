@@ -12,7 +12,7 @@ public abstract class CharacterControl : MonoBehaviour
     //Crowd control and death
     public abstract void Stunned(bool state);
     public abstract void Silence(bool state);
-    public abstract void Ded();
+    public abstract void Die();
 
     //Attack power buff (only Alaster shows one)
     public virtual void StartBuff()

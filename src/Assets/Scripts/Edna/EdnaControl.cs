@@ -1095,7 +1095,7 @@ public class EdnaControl : CharacterControl
 
     bool silenced;
 
-    public override void Ded()
+    public override void Die()
     {
         commandInput = false;
         canSkill = false;

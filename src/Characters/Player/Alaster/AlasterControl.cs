@@ -996,7 +996,7 @@ public class AlasterControl : CharacterControl
         }
     }
 
-    public override void Ded()
+    public override void Die()
     {
         commandInput = canSkill = canMove = canRoll = false;
     }

@@ -1142,7 +1142,7 @@ public class SoulControl : CharacterControl {
     }
   }
 
-  public override void Ded(){
+  public override void Die(){
 
     commandInput = canSkill = canMove = canRoll = false;
   }

@@ -1271,7 +1271,7 @@ public class LouisaControl : CharacterControl
         }
     }
 
-    public override void Ded()
+    public override void Die()
     {
         if (rapidShooting)
         {
