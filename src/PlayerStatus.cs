@@ -372,7 +372,7 @@ public class PlayerStatus : MonoBehaviour {
 		}
 		levelLbl.text = level.ToString ();
 		if(levelUpFx){
-			GameObject go = Instantiate (levelUpFx, this.transform.position, levelUpFx.transform.rotation) as GameObject;
+			GameObject go = Instantiate (levelUpFx, this.transform.position, levelUpFx.transform.rotation);
 			go.GetComponent<FollowObject> ().SetTarget (this.transform);
 		}
 
@@ -550,7 +550,7 @@ public class PlayerStatus : MonoBehaviour {
 		}
 		HudManager.instance.PopHealMP(this.transform, 0f, amt);
 		if(mpRecoverFx){
-			GameObject go = Instantiate (mpRecoverFx, this.transform.position, mpRecoverFx.transform.rotation) as GameObject;
+			GameObject go = Instantiate (mpRecoverFx, this.transform.position, mpRecoverFx.transform.rotation);
 			go.GetComponent<FollowObject> ().SetTarget (this.transform);
 		}
 		UpdateMpBar ();
@@ -565,7 +565,7 @@ public class PlayerStatus : MonoBehaviour {
 		HudManager.instance.PopHealMP(this.transform, 0f ,amount);
 		if(useFx){
 			if(mpRecoverFx){
-				GameObject go = Instantiate (mpRecoverFx, this.transform.position, mpRecoverFx.transform.rotation) as GameObject;
+				GameObject go = Instantiate (mpRecoverFx, this.transform.position, mpRecoverFx.transform.rotation);
 				go.GetComponent<FollowObject> ().SetTarget (this.transform);
 			}
 		}

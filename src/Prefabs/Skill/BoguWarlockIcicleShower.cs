@@ -34,11 +34,11 @@ public class BoguWarlockIcicleShower : MonoBehaviour
 
         for (var i = 0; i < 10; i++)
         {
-            GameObject ice = Instantiate(iceDrop, transform.position, Quaternion.identity) as GameObject;
+            GameObject ice = Instantiate(iceDrop, transform.position, Quaternion.identity);
             iTween.MoveTo(ice, iTween.Hash("y", 0, "time", 0.5f, "easetype", iTween.EaseType.linear));
             Destroy(ice, 0.5f);
 
-            GameObject burst = Instantiate(iceBurst, parent.position, Quaternion.identity) as GameObject;
+            GameObject burst = Instantiate(iceBurst, parent.position, Quaternion.identity);
             burst.GetComponent<MageSpell>().Set(projSource, dmg);
 
             yield return new WaitForSeconds(0.51f);

@@ -45,8 +45,7 @@ public class BoguWarlockLaser : MonoBehaviour
             {
                 if (targetHealth.block || targetHealth.guard)
                 { return; }
-                GameObject debuffObj = Instantiate(debuff, Vector3.zero, Quaternion.identity)
-                    as GameObject;
+                GameObject debuffObj = Instantiate(debuff, Vector3.zero, Quaternion.identity);
                 debuffObj.GetComponent<PlayerDebuff>().InflictDebuff(target, damage, debuffDuration);
             }
         }

@@ -66,7 +66,7 @@ public class BoguWarlockProjectile : MonoBehaviour {
                     break;
             }
 
-            var y = Instantiate(x, orbPos[i].position, Quaternion.identity) as GameObject;
+            var y = Instantiate(x, orbPos[i].position, Quaternion.identity);
             y.transform.parent = orbPos[i];
         }
     }
@@ -104,12 +104,12 @@ public class BoguWarlockProjectile : MonoBehaviour {
                 }
                 if (burnCount > 0 && target.CompareTag("Hero"))
                 {
-                    GameObject x = Instantiate(debuffList[0], Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject x = Instantiate(debuffList[0], Vector3.zero, Quaternion.identity);
                     x.GetComponent<PlayerDebuff>().InflictDebuff(target, damage, debuffDuration * burnCount);
                 }
                 if (freezeCount > 0 && target.CompareTag("Hero"))
                 {
-                    GameObject x = Instantiate(debuffList[1], Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject x = Instantiate(debuffList[1], Vector3.zero, Quaternion.identity);
                     x.GetComponent<PlayerDebuff>().InflictDebuff(target, damage, debuffDuration * freezeCount);
                 }
 
