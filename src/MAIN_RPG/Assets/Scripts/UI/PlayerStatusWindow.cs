@@ -253,7 +253,7 @@ public class PlayerStatusWindow : MonoBehaviour {
 		if(player.level <= gdm.expTable.table.Length) {
 			//exp
 			float expRequired = gdm.expTable.table[player.level - 1].nextLevelExp;
-			exp.value = (float)player.exp/(float)expRequired;
+			exp.value = player.exp/expRequired;
 			string a = string.Format("{0:#,0}",player.exp);
 			string b = string.Format("{0:#,0}", expRequired);
 			expDetail.text = a + "/" + b;
