@@ -312,7 +312,7 @@ public class PlayerStatusWindow : MonoBehaviour {
 		Int.text = tempInt.ToString();
 		Vit.text = tempVit.ToString();
 
-		if((int)player.character == 0 || player.character == Character.Louisa || player.character == Character.Soul) {
+		if(player.character == Character.Alaster || player.character == Character.Louisa || player.character == Character.Soul) {
 			eq_dmg += player.Patk() * eq_STR;
 		}
 		
@@ -793,7 +793,7 @@ public class PlayerStatusWindow : MonoBehaviour {
 		Str.text = "[00ff00]" + tempStr;
 		
 		//damage increase by str
-		if((int)player.character == 0 || player.character == Character.Louisa || player.character == Character.Soul) {
+		if(player.character == Character.Alaster || player.character == Character.Louisa || player.character == Character.Soul) {
 			dmg = player.damage + (player.Patk() * (tempStr - STR - eq_STR));
 			damage.text = "[00ff00]" + Mathf.FloorToInt(dmg);
 			if(eq_dmg > 0) {
