@@ -100,8 +100,8 @@ public class PlayerStatusWindow : MonoBehaviour {
 	float eq_poisonResist;
 	float eq_cdRed;
 
-	string a = "[00ff00](+";
-	string b = ")[-]";
+	string bonusPrefix = "[00ff00](+";
+	string bonusSuffix = ")[-]";
 
 	string selected;
 	
@@ -578,55 +578,55 @@ public class PlayerStatusWindow : MonoBehaviour {
 		PoisonRes.text = player.poisonResist.ToString("F2") + "%";
 
 		if(eq_dmg > 0) {
-			damage.text += a + (Mathf.FloorToInt(eq_dmg+p_dmg)) + b;
+			damage.text += bonusPrefix + (Mathf.FloorToInt(eq_dmg+p_dmg)) + bonusSuffix;
 		}
 		
 		if(eq_def > 0) {
-			defense.text += a + (Mathf.FloorToInt(eq_def)) + b;
+			defense.text += bonusPrefix + (Mathf.FloorToInt(eq_def)) + bonusSuffix;
 		}
 		
 		if(eq_crit > 0 || p_crit > 0) {
-			critical.text += a + (eq_crit+p_crit).ToString("F2") + "%" + b;
+			critical.text += bonusPrefix + (eq_crit+p_crit).ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		if(eq_atkSpeed > 0 || p_aspd > 0) {
-			aspd.text += a + (eq_atkSpeed+p_aspd).ToString("F2") + "%" + b;
+			aspd.text += bonusPrefix + (eq_atkSpeed+p_aspd).ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		if(eq_hp > 0) {
-			maxHp.text += a + (Mathf.FloorToInt(eq_hp)) + b;
+			maxHp.text += bonusPrefix + (Mathf.FloorToInt(eq_hp)) + bonusSuffix;
 		}
 		
 		if(eq_hpRegen > 0) {
-			HpRegen.text += a + eq_hpRegen.ToString("F2") + b;
+			HpRegen.text += bonusPrefix + eq_hpRegen.ToString("F2") + bonusSuffix;
 		}
 		
 		if(eq_mp > 0) {
-			maxMp.text += a + (Mathf.FloorToInt(eq_mp)) + b;
+			maxMp.text += bonusPrefix + (Mathf.FloorToInt(eq_mp)) + bonusSuffix;
 		}
 		
 		if(eq_mpRegen > 0) {
-			MpRegen.text += a + eq_mpRegen.ToString("F2") + b;
+			MpRegen.text += bonusPrefix + eq_mpRegen.ToString("F2") + bonusSuffix;
 		}
 		
 		if(eq_cdRed > 0 || p_cd > 0) {
-			CdRed.text += a + (eq_cdRed+p_cd).ToString("F2") + "%" + b;
+			CdRed.text += bonusPrefix + (eq_cdRed+p_cd).ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		if(eq_stunResist > 0 || p_stun > 0 || eq_resistance > 0){
-			stunRes.text += a + (eq_stunResist+p_stun+eq_resistance).ToString("F2") + "%" + b;
+			stunRes.text += bonusPrefix + (eq_stunResist+p_stun+eq_resistance).ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		if(eq_flameResist > 0 || eq_resistance > 0) {
-			FireRes.text += a + (eq_flameResist+eq_resistance).ToString("F2") + "%" + b;
+			FireRes.text += bonusPrefix + (eq_flameResist+eq_resistance).ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		if(eq_iceResist > 0 || eq_resistance > 0) {
-			IceRes.text += a + (eq_iceResist+eq_resistance).ToString("F2") + "%" + b;
+			IceRes.text += bonusPrefix + (eq_iceResist+eq_resistance).ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		if(eq_poisonResist > 0 || eq_resistance > 0) {
-			PoisonRes.text += a + (eq_poisonResist+eq_resistance).ToString("F2") + "%" + b;
+			PoisonRes.text += bonusPrefix + (eq_poisonResist+eq_resistance).ToString("F2") + "%" + bonusSuffix;
 		}
 	}
 
@@ -797,7 +797,7 @@ public class PlayerStatusWindow : MonoBehaviour {
 			dmg = player.damage + (player.Patk() * (tempStr - STR - eq_STR));
 			damage.text = "[00ff00]" + Mathf.FloorToInt(dmg);
 			if(eq_dmg > 0) {
-				damage.text += a + Mathf.FloorToInt(eq_dmg+p_dmg) + b;
+				damage.text += bonusPrefix + Mathf.FloorToInt(eq_dmg+p_dmg) + bonusSuffix;
 			}
 		}
 		
@@ -805,14 +805,14 @@ public class PlayerStatusWindow : MonoBehaviour {
 		def = player.defense + (player.Def() * (tempStr - STR - eq_STR));
 		defense.text = "[00ff00]" + Mathf.FloorToInt(def);
 		if(eq_def > 0) {
-			defense.text += a + Mathf.FloorToInt(eq_def) + b;
+			defense.text += bonusPrefix + Mathf.FloorToInt(eq_def) + bonusSuffix;
 		}
 		
 		//stun resistance increase by str
 		stunResist = player.stunResist + (player.Stun() * (tempStr - STR - eq_STR));
 		stunRes.text =  "[00ff00]" + stunResist.ToString("F2") + "%";	
 		if(eq_stunResist > 0 || p_stun > 0){
-			stunRes.text += a + (eq_stunResist + p_stun).ToString("F2") + "%" + b;
+			stunRes.text += bonusPrefix + (eq_stunResist + p_stun).ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		DecreaseSP();
@@ -834,21 +834,21 @@ public class PlayerStatusWindow : MonoBehaviour {
 		atkSpeed = player.attackSpeed + (player.Aspd() * (tempAgi - AGI - eq_AGI));
 		aspd.text = "[00ff00]" + atkSpeed.ToString("F2") + "%";
 		if(eq_atkSpeed > 0){
-			aspd.text += a + eq_atkSpeed.ToString("F2") + "%" + b;
+			aspd.text += bonusPrefix + eq_atkSpeed.ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		//critical
 		crit = player.critical + (player.Crit() * (tempAgi - AGI - eq_AGI));
 		critical.text = "[00ff00]" + crit.ToString("F2") + "%";
 		if(eq_crit > 0) {
-			critical.text += a + eq_crit.ToString("F2") + "%" + b;
+			critical.text += bonusPrefix + eq_crit.ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		//cooldown reduction
 		cdRed = player.cooldownRed + (player.CdRed() * (tempAgi - AGI - eq_AGI));
 		CdRed.text = "[00ff00]" + cdRed.ToString("F2") + "%";
 		if(eq_cdRed > 0) {
-			CdRed.text += a + eq_cdRed.ToString("F2") + "%" + b;
+			CdRed.text += bonusPrefix + eq_cdRed.ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		DecreaseSP();
@@ -871,7 +871,7 @@ public class PlayerStatusWindow : MonoBehaviour {
 			dmg = player.damage + (player.Matk() * (tempInt - INT - eq_INT));
 			damage.text = "[00ff00]" + Mathf.FloorToInt(dmg);
 			if(eq_dmg > 0) {
-				damage.text += a + Mathf.FloorToInt(eq_dmg+p_dmg) + b;
+				damage.text += bonusPrefix + Mathf.FloorToInt(eq_dmg+p_dmg) + bonusSuffix;
 			}
 		}
 		
@@ -879,14 +879,14 @@ public class PlayerStatusWindow : MonoBehaviour {
 		mp = player.mp + (player.Mp() * (tempInt - INT - eq_INT));
 		maxMp.text = "[00ff00]" + mp;
 		if(eq_mp > 0) {
-			maxMp.text += a + eq_mp + b;
+			maxMp.text += bonusPrefix + eq_mp + bonusSuffix;
 		}
 		
 		//mp regen
 		mpRegen = player.mpRegen + (player.MpRegen() * (tempInt - INT - eq_INT));
 		MpRegen.text = "[00ff00]" + mpRegen.ToString("F2");
 		if(eq_mpRegen > 0) {
-			MpRegen.text += a + eq_mpRegen + b;
+			MpRegen.text += bonusPrefix + eq_mpRegen + bonusSuffix;
 		}
 		
 		DecreaseSP();
@@ -908,33 +908,33 @@ public class PlayerStatusWindow : MonoBehaviour {
 		hp = player.hp + (player.Hp() * (tempVit - VIT - eq_VIT));
 		maxHp.text = "[00ff00]" + hp;
 		if(eq_hp > 0) {
-			maxHp.text += a + eq_hp + b;
+			maxHp.text += bonusPrefix + eq_hp + bonusSuffix;
 		}
 		
 		//hp regen
 		hpRegen =  player.hpRegen + (player.HpRegen() * (tempVit - VIT - eq_VIT));
 		HpRegen.text = "[00ff00]" + hpRegen.ToString("F2");
 		if(eq_hpRegen > 0) {
-			HpRegen.text += a + eq_hpRegen + b;
+			HpRegen.text += bonusPrefix + eq_hpRegen + bonusSuffix;
 		}
 		
 		//element resistances
 		flameResist = player.flameResist + (player.EleRes() * (tempVit - VIT - eq_VIT));
 		FireRes.text =  "[00ff00]" + flameResist.ToString("F2") + "%";
 		if(eq_flameResist > 0) {
-			FireRes.text += a + eq_flameResist.ToString("F2") + "%" + b;
+			FireRes.text += bonusPrefix + eq_flameResist.ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		iceResist = player.iceResist + (player.EleRes() * (tempVit - VIT - eq_VIT));
 		IceRes.text = "[00ff00]" + iceResist.ToString("F2") + "%";
 		if(eq_iceResist > 0) {
-			IceRes.text += a + eq_iceResist.ToString("F2") + "%" + b;
+			IceRes.text += bonusPrefix + eq_iceResist.ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		poisonResist = player.poisonResist + (player.EleRes() * (tempVit - VIT - eq_VIT));
 		PoisonRes.text = "[00ff00]" + poisonResist.ToString("F2") + "%";
 		if(eq_poisonResist > 0) {
-			PoisonRes.text += a + eq_poisonResist.ToString("F2") + "%" + b;
+			PoisonRes.text += bonusPrefix + eq_poisonResist.ToString("F2") + "%" + bonusSuffix;
 		}
 		
 		DecreaseSP();
