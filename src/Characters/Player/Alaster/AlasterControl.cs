@@ -201,16 +201,16 @@ public class AlasterControl : CharacterControl
     Transform GetClosestEnemy()
     {
         Transform bestTarget = null;
-        float closestDistanceSqr = Mathf.Infinity;
+        float closestDistance = Mathf.Infinity;
 
         Collider[] targets = Physics.OverlapSphere(transform.position, 50, 1 << LayerMask.NameToLayer("Enemy") 
             | 1 << LayerMask.NameToLayer("Chest"));
         foreach (Collider potentialTarget in targets)
         {
-            float dSqrToTarget = (potentialTarget.transform.position - transform.position).magnitude;
-            if (dSqrToTarget < closestDistanceSqr)
+            float distToTarget = (potentialTarget.transform.position - transform.position).magnitude;
+            if (distToTarget < closestDistance)
             {
-                closestDistanceSqr = dSqrToTarget;
+                closestDistance = distToTarget;
                 bestTarget = potentialTarget.transform;
             }
         }
