@@ -40,14 +40,14 @@ public class BoguWarlockProjectile : MonoBehaviour {
 		}
 	}
 
-    public void Shoot(Transform source, float dmg, float stunTime, List<DebuffType> debuffs, float debufTime)
+    public void Shoot(Transform source, float dmg, float stunTime, List<DebuffType> debuffs, float debuffTime)
     {
         projSource = source;
         damage = dmg;
         traveling = true;
         col.enabled = true;
         stunduration = stunTime;
-        debuffDuration = debufTime;
+        debuffDuration = debuffTime;
         debuff = debuffs;
 
         for (int i = 0; i < debuff.Count; i++)
