@@ -47,7 +47,7 @@ public class MainCamSound : MonoBehaviour {
 	}
 
 	IEnumerator ChangeSeq(AudioClip _clip){
-		while (m_audio.volume > 00f) {
+		while (m_audio.volume > 0f) {
 			m_audio.volume -= 0.1f;
 			yield return new WaitForSeconds (0.05f);
 		}
