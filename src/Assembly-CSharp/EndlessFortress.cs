@@ -11,7 +11,6 @@ public class EndlessFortress : MonoBehaviour {
 
 	// get a random regular mob to spawn
 	public GameObject GetRandomMobs(){
-		int a = Random.Range (0, normalMobs.Length);
-		return normalMobs [a];
+		return normalMobs [Random.Range (0, normalMobs.Length)];
 	}
 }

@@ -71,8 +71,7 @@ public class GameDataManager : MonoBehaviour {
 			tmpExp = expTable;
 			tmpConsum = consume;
 
-			string tmp = PlayerPrefs.GetString ("gamedata");
-			JsonUtility.FromJsonOverwrite (tmp, this);
+			JsonUtility.FromJsonOverwrite (PlayerPrefs.GetString ("gamedata"), this);
 
 			mainData = tmpMain;
 			tempData = tmpTemp;
@@ -325,8 +324,7 @@ public class GameDataManager : MonoBehaviour {
 
 	// function to check if intro story will play and play intro/clear story once on first time play
 	public bool IntroStoryAvailable(int id){
-		bool tmp = stageInfo [id - 1].introSeen;
-		if (!tmp) {
+		if (!stageInfo [id - 1].introSeen) {
 			Stage stage = stageInfo [id - 1];
 			stage.introSeen = true;
 			stageInfo [id - 1] = stage;
@@ -337,8 +335,7 @@ public class GameDataManager : MonoBehaviour {
 	}
 
 	public bool ClearStoryAvailable(int id){
-		bool tmp = stageInfo [id - 1].clearSeen;
-		if (!tmp) {
+		if (!stageInfo [id - 1].clearSeen) {
 			Stage stage = stageInfo [id - 1];
 			stage.clearSeen = true;
 			stageInfo [id - 1] = stage;
