@@ -45,7 +45,7 @@ public class EnemyAI_Wanderer : EnemyAI
 
         Invoke("EnableMove", 1);
 
-        if (type != WandererType.healer) StartCoroutine(DoSomething());
+        if (type != WandererType.healer) StartCoroutine(AttackCycle());
         if (type == WandererType.undefiend) StartCoroutine(DropShits());
         if (type == WandererType.healer) StartCoroutine(HealAllyAround());
     }
@@ -105,7 +105,7 @@ public class EnemyAI_Wanderer : EnemyAI
         }
     }
 
-    IEnumerator DoSomething()
+    IEnumerator AttackCycle()
     {
         while (true)
         {
