@@ -46,7 +46,7 @@ public class EnemyAI_Wanderer : EnemyAI
         Invoke("EnableMove", 1);
 
         if (type != WandererType.healer) StartCoroutine(AttackCycle());
-        if (type == WandererType.undefiend) StartCoroutine(DropShits());
+        if (type == WandererType.undefiend) StartCoroutine(DropAttackObjects());
         if (type == WandererType.healer) StartCoroutine(HealAllyAround());
     }
 
@@ -140,7 +140,7 @@ public class EnemyAI_Wanderer : EnemyAI
         this.bladeMail = activ;
     }
 
-    IEnumerator DropShits()
+    IEnumerator DropAttackObjects()
     {
         while (true)
         {
