@@ -134,10 +134,10 @@ public class EnemyAI_Wanderer : EnemyAI
 
     }
 
-    void BladeMail(bool activ)
+    void BladeMail(bool active)
     {
-        if (attackObj) attackObj.gameObject.SetActive(activ);
-        this.bladeMail = activ;
+        if (attackObj) attackObj.gameObject.SetActive(active);
+        this.bladeMail = active;
     }
 
     IEnumerator DropAttackObjects()
