@@ -205,9 +205,9 @@ public class EnemyAI_Mage : EnemyAI
     {
         for (int i = 0; i < disasterCount; i++)
         {
-            float randomX = target.position.x;
-            float randomZ = target.position.z;
-            Vector3 targetPos = new Vector3(randomX, 0.01f, randomZ);
+            float targetX = target.position.x;
+            float targetZ = target.position.z;
+            Vector3 targetPos = new Vector3(targetX, 0.01f, targetZ);
             GameObject bullet = Instantiate(projectile, targetPos, projectile.transform.rotation);
             bullet.GetComponent<MageSpell>().Set(transform, status.damage);
             yield return new WaitForSeconds(0.55f);
