@@ -412,40 +412,40 @@ public class InventoryManager : MonoBehaviour {
 
 	private float RandomizeValue (float min, float max)
 	{
-		float addAdd;
+		float roll;
 		if (currentEnhance >= 0 && currentEnhance < 5) {
 			float randomNumber = Random.Range (0, 100);
 			if (randomNumber >= 0 && randomNumber <= 20) {
-				addAdd = Random.Range (1, 3);
+				roll = Random.Range (1, 3);
 			} else if (randomNumber > 20 && randomNumber <= 70) {
-				addAdd = Random.Range (3, 5);
+				roll = Random.Range (3, 5);
 			} else {
-				addAdd = Random.Range (5f, 7f);
+				roll = Random.Range (5f, 7f);
 			}
 		} else if (currentEnhance >= 5 && currentEnhance < 10) {
 			float randomNumber = Random.Range (0, 100);
 			if (randomNumber > 0 && randomNumber <= 60) {
-				addAdd = Random.Range (3, 5);
+				roll = Random.Range (3, 5);
 			} else {
-				addAdd = Random.Range (5, 7);
+				roll = Random.Range (5, 7);
 			}
 		} else if (currentEnhance >= 10 && currentEnhance < 15) {
 			float randomNumber = Random.Range (0, 100);
 			if (randomNumber > 0 && randomNumber <= 80) {
-				addAdd = Random.Range (5, 7);
+				roll = Random.Range (5, 7);
 			} else {
-				addAdd = Random.Range (7, 10);
+				roll = Random.Range (7, 10);
 			}
 		} else {
 			float randomNumber = Random.Range (0, 100);
 			if (randomNumber > 0 && randomNumber <= 30) {
-				addAdd = Random.Range (7, 11);
+				roll = Random.Range (7, 11);
 			} else {
-				addAdd = Random.Range (11, 14);
+				roll = Random.Range (11, 14);
 			}
 		}
 		float result = 0;
-		result = addAdd / 10 * max;
+		result = roll / 10 * max;
 		if (result == 0) {
 			result = 1;
 		}
