@@ -138,22 +138,22 @@ public class ConsumableGUIButton : MonoBehaviour
 		if(amt >= 5)
 			return;
 
-		Item i = im.consumeDatabase.GetItem(item.id);
-		int rStock = 5 - amt;
-		int r_Real = 0;
+		Item invItem = im.consumeDatabase.GetItem(item.id);
+		int restockAmt = 5 - amt;
+		int reduct = 0;
 
-		if(i.amount - rStock <= 0)
+		if(invItem.amount - restockAmt <= 0)
 		{
-			amt += i.amount;
-			r_Real = i.amount;
+			amt += invItem.amount;
+			reduct = invItem.amount;
 		}else
 		{
-			amt += rStock;
-			r_Real = rStock;
+			amt += restockAmt;
+			reduct = restockAmt;
 		}
 		
-		con.AddItem(slot, r_Real);
-		im.ReduceConsume(item.id, r_Real);
+		con.AddItem(slot, reduct);
+		im.ReduceConsume(item.id, reduct);
 	}
 	
 	bool onCooldown;
