@@ -273,7 +273,6 @@ public class CharacterSelect : MonoBehaviour
 	public void Confirm()
 	{
 		PlayerPrefs.SetString("selected", selected);
-		GameDataManager gdm = GameDataManager.instance;
 		
 		m_alaster.SetActive(false);
 		m_edna.SetActive(false);
