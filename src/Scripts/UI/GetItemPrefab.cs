@@ -22,7 +22,7 @@ public class GetItemPrefab : MonoBehaviour
         item.alpha= 0f;
         itemData= _item;
 
-        iTween.ValueTo (gameObject, iTween.Hash ("from", (int)0, "to", (int)1, "time", 1f, "onupdate", "UpdateTransparency", "oncomplete", "WaitForPop"));
+        iTween.ValueTo (gameObject, iTween.Hash ("from", 0, "to", 1, "time", 1f, "onupdate", "UpdateTransparency", "oncomplete", "WaitForPop"));
     }
 
     void UpdateTransparency(float val)
@@ -67,7 +67,7 @@ public class GetItemPrefab : MonoBehaviour
 
         vfx.Play ();
 
-        iTween.ValueTo (gameObject, iTween.Hash ("from", (int)1, "to", (int)0, "time", 0.2f, "onupdate", "UpdateTransparency2"));
+        iTween.ValueTo (gameObject, iTween.Hash ("from", 1, "to", 0, "time", 0.2f, "onupdate", "UpdateTransparency2"));
     }
 
     string GetLabel(string name, int amount)
