@@ -19,7 +19,6 @@ public class Item : ScriptableObject {
 	/// <returns>The json data.</returns>
 	public string GetJsonData ()
 	{
-		string s = JsonUtility.ToJson (this);
-		return s;
+		return JsonUtility.ToJson (this);
 	}
 }

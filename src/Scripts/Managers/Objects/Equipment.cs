@@ -41,8 +41,7 @@ public class Equipment : ScriptableObject
 	
 	public string GetJsonData()
 	{
-		string data = JsonUtility.ToJson(this);
-		return data;
+		return JsonUtility.ToJson(this);
 	}
 	
 	[System.Serializable]
