@@ -168,8 +168,7 @@ public class InventoryManager : MonoBehaviour {
 	public static float GetEnhancedValue (float baseVal, int enhanceLevel)
 	{
 		float mult = (float)(enhanceLevel) / 10;
-		float newVal = baseVal + mult * baseVal;
-		return newVal;
+		return baseVal + mult * baseVal;
 	}
 
 	#region subOptions
@@ -454,110 +453,92 @@ public class InventoryManager : MonoBehaviour {
 
 	private float RoundValue (float value)
 	{
-		float result = Mathf.CeilToInt (value);
-		return result;
+		return Mathf.CeilToInt (value);
 	}
 
 	float Atk (Equipment e)
 	{
-		float value = RoundValue(RandomizeValue (1, 40) / 100 * e.mainOption1.value);
-		return value;
+		return RoundValue(RandomizeValue (1, 40) / 100 * e.mainOption1.value);
 	}
 
 	float Crit ()
 	{
-		float value = RandomizeValue (0.5f, 5f);
-		return value;
+		return RandomizeValue (0.5f, 5f);
 	}
 
 	float Def (Equipment e)
 	{
-		float value = RoundValue(RandomizeValue (5, 60) / 100 * e.mainOption1.value);
-		return value;
+		return RoundValue(RandomizeValue (5, 60) / 100 * e.mainOption1.value);
 	}
 
 	float Aspd ()
 	{
-		float value = RandomizeValue (0.5f, 5f);
-		return value;
+		return RandomizeValue (0.5f, 5f);
 	}
 
 	float HP (Equipment e)
 	{
-		float value = RoundValue(RandomizeValue (5f, 30f) * e.levelReq);
-		return value;
+		return RoundValue(RandomizeValue (5f, 30f) * e.levelReq);
 	}
 
 	float MP (Equipment e)
 	{
-		float value = RoundValue(RandomizeValue (5f, 30f) * e.levelReq);
-		return value;
+		return RoundValue(RandomizeValue (5f, 30f) * e.levelReq);
 	}
 
 	float HpRegen (Equipment e)
 	{
-		float value = RandomizeValue (0.5f, 5f);
-		return value;
+		return RandomizeValue (0.5f, 5f);
 	}
 
 	float MpRegen (Equipment e)
 	{
-		float value = RandomizeValue (0.5f, 5f);
-		return value;
+		return RandomizeValue (0.5f, 5f);
 	}
 
 	float CooldownReduce ()
 	{
-		float value = RandomizeValue (0.5f, 5f);
-		return value;
+		return RandomizeValue (0.5f, 5f);
 	}
 
 	float StunResist ()
 	{
-		float value = RandomizeValue (5, 15);
-		return value;
+		return RandomizeValue (5, 15);
 	}
 
 	float FlameResist ()
 	{
-		float value = RandomizeValue (5, 15);
-		return value;
+		return RandomizeValue (5, 15);
 	}
 
 	float IceResist ()
 	{
-		float value = RandomizeValue (5, 15);
-		return value;
+		return RandomizeValue (5, 15);
 	}
 
 	float PoisonResist ()
 	{
-		float value = RandomizeValue (5, 15);
-		return value;
+		return RandomizeValue (5, 15);
 	}
 
 	float STR (Equipment e)
 	{
-		float value = RoundValue(RandomizeValue (1f, e.levelReq));
-		return value;
+		return RoundValue(RandomizeValue (1f, e.levelReq));
 	}
 
 	float AGI (Equipment e)
 	{
-		float value = RoundValue(RandomizeValue (1f, e.levelReq));
-		return value;
+		return RoundValue(RandomizeValue (1f, e.levelReq));
 	}
 
 	float INT (Equipment e)
 	{
-		float value = RoundValue(RandomizeValue (1f, e.levelReq));
-		return value;
+		return RoundValue(RandomizeValue (1f, e.levelReq));
 	}
 
 	float VIT (Equipment e)
 	{
-		float value = RoundValue(RandomizeValue (1f, e.levelReq));
-		return value;
+		return RoundValue(RandomizeValue (1f, e.levelReq));
 	}
 
 	float RandomizeJewelValue (float min, float max, Rarity r)
