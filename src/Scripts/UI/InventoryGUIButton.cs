@@ -25,8 +25,7 @@ public class InventoryGUIButton : MonoBehaviour {
 		label = this.transform.Find ("label").GetComponent<UILabel> ();
 		parent = transform.parent.parent.parent.GetComponent<InventoryGUI>();
 		int start = this.name.IndexOf ("(");
-		string i = this.name.Substring (start + 1, this.name.Length - 2 - start);
-		index = int.Parse(i);
+		index = int.Parse(this.name.Substring (start + 1, this.name.Length - 2 - start));
 		isInited = true;
 	}
 
