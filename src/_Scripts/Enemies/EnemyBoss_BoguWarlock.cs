@@ -386,10 +386,10 @@ public class EnemyBoss_BoguWarlock : EnemyAI
             Vector3 perpendicularDirection = Vector3.Cross(playerToBoss, Vector3.up);
 
             Vector3 halfDistance = (transform.position + target.position) / 2;
-            Vector3 spawnPosotion = halfDistance + perpendicularDirection + Vector3.up * .01f;
+            Vector3 spawnPosition = halfDistance + perpendicularDirection + Vector3.up * .01f;
 
-            Instantiate(minions[Random.Range(0, minions.Length)], spawnPosotion, Quaternion.identity);
-            Instantiate(spawnFx, spawnPosotion, spawnFx.transform.rotation);
+            Instantiate(minions[Random.Range(0, minions.Length)], spawnPosition, Quaternion.identity);
+            Instantiate(spawnFx, spawnPosition, spawnFx.transform.rotation);
         }
         else
         {
