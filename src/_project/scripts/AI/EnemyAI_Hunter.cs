@@ -132,44 +132,44 @@ public class EnemyAI_Hunter : EnemyAI
         switch (type)
         {
             case HunterShootType.Single:
-                Transform projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation);
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                Transform proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation);
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
                 break;
             case HunterShootType.TriSpread:
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation);
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * -30));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 30));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation);
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * -30));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 30));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
                 break;
             case HunterShootType.FiveSpread:
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * -22.5f));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 22.5f));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * -7.5f));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 7.5f));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * -22.5f));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 22.5f));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * -7.5f));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 7.5f));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
                 break;
             case HunterShootType.Surround:
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation);
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 45));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 90));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 135));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 180));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 225));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 270));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
-                projLeft = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 315));
-                projLeft.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation);
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 45));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 90));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 135));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 180));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 225));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 270));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * 315));
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, Random.Range(0.95f, 1.05f) * status.damage);
                 break;
             default:
                 break;

@@ -103,8 +103,8 @@ public class EnemyAI_LandMine : EnemyAI
     }
     void Attack()
     {
-        Transform projLeft = EZ_PoolManager.Spawn(mine, caster.position, transform.rotation);
-        projLeft.GetComponent<EnemyProjectile>().Shoot(transform, 5 * status.damage);
+        Transform proj = EZ_PoolManager.Spawn(mine, caster.position, transform.rotation);
+        proj.GetComponent<EnemyProjectile>().Shoot(transform, 5 * status.damage);
         Invoke("EnableMove", 2);
         
     }
