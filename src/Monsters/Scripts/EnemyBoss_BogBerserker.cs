@@ -257,13 +257,13 @@ public class EnemyBoss_BogBerserker : EnemyAI
 
         MonsterSpawner monsterSpawner = MonsterSpawner.instance;
 
-        int[] rand = new int[5] { 5, 6, 13, 14, 22 };
+        int[] spawnPoints = new int[5] { 5, 6, 13, 14, 22 };
         for (int i = 0; i < 5; i++)
         {
             int randInd = Random.Range(0, minions.Length);
-            GameObject go = (GameObject)Instantiate(minions[randInd], monsterSpawner.spawnPos[rand[i]].position, Quaternion.identity);
+            GameObject go = (GameObject)Instantiate(minions[randInd], monsterSpawner.spawnPos[spawnPoints[i]].position, Quaternion.identity);
             go.GetComponent<EnemyHealth>().SummonUnit(this);
-            EZ_PoolManager.Spawn(spawnFx, monsterSpawner.spawnPos[rand[i]].position, spawnFx.transform.rotation);
+            EZ_PoolManager.Spawn(spawnFx, monsterSpawner.spawnPos[spawnPoints[i]].position, spawnFx.transform.rotation);
         }
         minionCount = 5;
     }
