@@ -215,7 +215,7 @@ public class EnemyBoss_BogBerserker : EnemyAI
     }
     void Whirlwind()
     {
-        GameObject s = (GameObject)Instantiate(whirlwind, whirlwindSrc.position, transform.rotation);
+        GameObject s = Instantiate(whirlwind, whirlwindSrc.position, transform.rotation);
         s.GetComponent<EnemyProjectile>().Shoot(transform, 1.3f * status.damage);
     }
     void HighJump()
@@ -261,7 +261,7 @@ public class EnemyBoss_BogBerserker : EnemyAI
         for (int i = 0; i < 5; i++)
         {
             int randInd = Random.Range(0, minions.Length);
-            GameObject go = (GameObject)Instantiate(minions[randInd], monsterSpawner.spawnPos[spawnPoints[i]].position, Quaternion.identity);
+            GameObject go = Instantiate(minions[randInd], monsterSpawner.spawnPos[spawnPoints[i]].position, Quaternion.identity);
             go.GetComponent<EnemyHealth>().SummonUnit(this);
             EZ_PoolManager.Spawn(spawnFx, monsterSpawner.spawnPos[spawnPoints[i]].position, spawnFx.transform.rotation);
         }

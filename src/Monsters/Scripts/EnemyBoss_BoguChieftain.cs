@@ -319,7 +319,7 @@ public class EnemyBoss_BoguChieftain : EnemyAI
         MonsterSpawner monsterSpawner = MonsterSpawner.instance;
         int rand = Random.Range(1, 22);
         int randomMinion = Random.Range(0, minions.Length);
-        GameObject go = (GameObject)Instantiate(minions[randomMinion], monsterSpawner.spawnPos[rand].position, monsterSpawner.spawnPos[rand].rotation);
+        GameObject go = Instantiate(minions[randomMinion], monsterSpawner.spawnPos[rand].position, monsterSpawner.spawnPos[rand].rotation);
         go.GetComponent<EnemyHealth>().SummonUnit(this);
         EZ_PoolManager.Spawn(spawnFx, monsterSpawner.spawnPos[rand].position, spawnFx.transform.rotation);
         minionCount++;

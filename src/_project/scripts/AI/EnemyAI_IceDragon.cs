@@ -103,7 +103,7 @@ public class EnemyAI_IceDragon : EnemyAI
     void IceRainLaunch()
     {
         Invoke("EnableMove", 1);
-        GameObject iceRainObj = Instantiate(iceRain, iceRainCaster.position, Quaternion.identity) as GameObject;
+        GameObject iceRainObj = Instantiate(iceRain, iceRainCaster.position, Quaternion.identity);
         iTween.MoveTo(iceRainObj, iTween.Hash(
             "y", transform.position.y + 20f,
             "time", 3,
@@ -122,14 +122,14 @@ public class EnemyAI_IceDragon : EnemyAI
             float randomZ = target.position.z - Random.Range(-1f, 1f) * 8;
             Vector3 landPos = new Vector3(randomX, 0.01f, randomZ);
             Vector3 abovePos = new Vector3(randomX, 20f, randomZ);
-            GameObject obj = Instantiate(iceRain, abovePos, Quaternion.identity) as GameObject;
+            GameObject obj = Instantiate(iceRain, abovePos, Quaternion.identity);
             iTween.MoveTo(obj, iTween.Hash(
             "y", 0,
             "time", 1,
             "easetype", iTween.EaseType.easeOutQuad
             ));
             Destroy(obj, 1);
-            GameObject objSpell = Instantiate(iceBurst, landPos, Quaternion.identity) as GameObject;
+            GameObject objSpell = Instantiate(iceBurst, landPos, Quaternion.identity);
             objSpell.GetComponent<MageSpell>().Set(transform, status.damage);
         }
     }
